@@ -465,7 +465,7 @@ public class CarControl : Control
         // 360, and a missile makes that 1080. The push is applied even when no damage is taken.
         float k = body.mass * val * 0.006f;
 
-        if (type == Bonus.BonusType.Missle)
+        if (type == Bonus.BonusType.BonusRoket)
         {
             k = k * 3;
         }

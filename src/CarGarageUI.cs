@@ -309,7 +309,7 @@ public class CarGarageUI : MonoBehaviour {
         Camera cam = InputControl.GetFirstUser().unityCam;
         Ray ray = cam.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0));
         RaycastHit hit = new RaycastHit();
-        if (hPhysics.RaycastNoTriggers(ray, out hit, 15) && hit.rigidbody == car.body) {
+        if (hPhysics.RaycastNoTriggers(ray, ref hit, 15) && hit.rigidbody == car.body) {
             cur.pos = nHelp.worldPositionToLocal(car.transform, hit.point);
             cur.rot = new Vector3(0, 0, 0);
             Vector3 shipDir = car.body_rot * Vector3.back;

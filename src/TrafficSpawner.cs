@@ -151,7 +151,7 @@ class TrafficSpawner : OnReleaseGameCheck {
 			Ray ray = new Ray(down, Vector3.down);
 			// Casts 4 units down from 1 unit above the point to place the item on ground, ignoring
 			// triggers.
-			if(hPhysics.RaycastNoTriggers(ray, out hitInfo, 4f))
+			if(hPhysics.RaycastNoTriggers(ray, ref hitInfo, 4f))
 			{
 				var rot = Quaternion.identity;
 				if(GetRotByNormal(hitInfo.normal, out rot, createRot))

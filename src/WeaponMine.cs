@@ -40,7 +40,7 @@ public class WeaponMine : MonoBehaviour
     {
         RaycastHit hit; hit = new RaycastHit();
         Ray r = new Ray(who_activate.body_pos, Vector3.down);
-        if (Phy.RaycastNoTriggers(r, out hit, 10, who_activate.body))
+        if (Phy.RaycastNoTriggers(r, ref hit, 10, who_activate.body))
         {
             creator = who_activate;
             transform.position = hit.point;

@@ -1053,7 +1053,7 @@ public static class nHelp
 
 	public static Color ToColorMy( this string str )
 	{
-		Color res = Color.black;
+		Color res = UnityEngine.Color.black;
 		int pos1 = str.IndexOf( ' ' );
 		// Expects values separated by single spaces. Text without a space returns black.
 		if ( pos1 == -1 ) return res;

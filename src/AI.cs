@@ -1,0 +1,90 @@
+using UnityEngine;
+
+/// <summary>
+/// The brain of an InputControl (every input has one). It sets the button values that an AI
+/// input reads (InputControl.aiVals), and holds the racing part of every racer, players
+/// included, whose progress it counts.
+/// </summary>
+public class AI
+{
+	internal enum Type
+	{
+		None,
+		CarTraffic,
+		HumanTraffic,
+		Racing
+	}
+
+	internal InputControl input;
+	internal Type type = Type.None;
+	AI_Racing racing;
+
+	internal AI(InputControl setInput)
+	{
+		input = setInput;
+	}
+
+	internal bool isAiRacing()
+	{
+		return racing != null;
+	}
+
+	internal AI_Racing GetAiRacing()
+	{
+		return racing;
+	}
+
+	// гонщик на трассе trassa (для игрока только счёт пройденного)
+	internal void InitAiRacing(AI_Trassa trassa)
+	{
+		SetType(Type.Racing);
+		racing = new AI_Racing(this, trassa);
+	}
+
+	// машина трафика едет по маршруту
+	internal void InitAiCarTraffic()
+	{
+		SetType(Type.CarTraffic);
+	}
+
+	// пешеход идёт по маршруту
+	internal void InitAiHumanTraffic()
+	{
+		SetType(Type.HumanTraffic);
+	}
+
+	// снова без мозга (гонка кончилась)
+	internal void StopAi()
+	{
+		SetType(Type.None);
+	}
+
+	void SetType(Type setType)
+	{
+		type = setType;
+		racing = null;
+		System.Array.Clear(input.aiVals, 0, input.aiVals.Length);
+	}
+
+	/// <summary>
+	/// Once a frame, from its InputControl: a racer counts its progress (and an AI one drives);
+	/// traffic follows its route.
+	/// </summary>
+	internal void Update()
+	{
+		if (racing != null)
+		{
+			racing.Update();
+		}
+		else if (type == Type.CarTraffic || type == Type.HumanTraffic)
+		{
+			throw new System.NotImplementedException("AI traffic: follow the route's blocks (AI_Trassa of type Traffic / Pedestrian) " +
+				"with Control.SetMoveToPoint and Car_Gaz / Human_Up, slow for the unit ahead (ControlTriggers.GetForwardNear)");
+		}
+	}
+
+	internal static void DebugDrawLine(Vector2 a, Vector2 b, Color color)
+	{
+		Debug.DrawLine(new Vector3(a.x, 0, a.y), new Vector3(b.x, 0, b.y), color);
+	}
+}

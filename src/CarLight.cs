@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// One light of a car, kept in its CarLights. A light behind the car's centre is a back light: it
+/// shines while braking or blinking; a front light is switched by SetEnable. What shines is its
+/// Light and its lamp mesh, whichever it has.
+/// </summary>
+public class CarLight : MonoBehaviour
+{
+    internal bool IsBack;
+
+    CarLights carLights;
+    Light useLight;
+    Renderer lamp;
+
+    void Awake()
+    {
+        carLights = GetComponentInParent<CarLights>();
+        useLight = GetComponent<Light>();
+        lamp = GetComponent<Renderer>();
+        IsBack = nHelp.worldPositionToLocal(carLights.transform, transform.position).z < 0;
+        carLights.lights.Add(this);
+    }
+
+    internal void SetEnable(bool enable)
+    {
+        if (useLight)
+            useLight.enabled = enable;
+        if (lamp)
+            lamp.enabled = enable;
+    }
+
+    internal void SetEnableBack(bool isBreak, bool isBlink)
+    {
+        if (IsBack)
+            SetEnable(isBreak || isBlink);
+    }
+
+    internal void DestroySelf()
+    {
+        carLights.lights.Remove(this);
+        Destroy(this);
+    }
+}
