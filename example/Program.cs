@@ -9,7 +9,7 @@ using UnityEngine;
 /// The example host: builds the scene, runs the game a second, then runs typed commands from
 /// standard input until its end. Options: --prefs FILE, --platform NAME, --screen WxH.
 /// </summary>
-static class Program
+static partial class Program
 {
 	class Command
 	{

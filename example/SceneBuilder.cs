@@ -12,7 +12,7 @@ using UnityStandardAssets.ImageEffects;
 /// through Build. Scene objects are made inactive, filled in, then activated together (Nuligine
 /// last), as a level load would wake them; prefabs are marked as assets before anything is added.
 /// </summary>
-public class SceneBuilder
+public partial class SceneBuilder
 {
 	public Nuligine nuligine;
 	public GameObject carPrefab, personPrefab;

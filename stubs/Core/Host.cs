@@ -27,6 +27,7 @@ namespace UnityEngine
 			Screen.Reset();
 			Application.Reset();
 			SystemInfo.Reset();
+			PlainStatics.Reset();
 			PlayerPrefs.Load(prefsPath);
 			Type ph = typeof(Host).Assembly.GetType("UnityEngine.Physics");   // Physics' static constructor sets physicsStep
 			if (ph != null) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(ph.TypeHandle);
