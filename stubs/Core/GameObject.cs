@@ -84,12 +84,13 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { T[] a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { var r = new List<T>(); Collect(r, includeInactive); return r.ToArray(); }
-		void Collect<T>(List<T> r, bool includeInactive)
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { var r = new List<T>(); Collect(r, includeInactive, true); return r.ToArray(); }
+		// without includeInactive, children switched off are skipped; the searched object itself is searched in any state
+		void Collect<T>(List<T> r, bool includeInactive, bool root)
 		{
-			if (!includeInactive && !activeInHierarchy) return;
+			if (!includeInactive && !root && !activeSelf) return;
 			foreach (Component c in comps) if (c is T) r.Add((T)(object)c);
-			foreach (Transform ch in transform.children) ch.gameObject.Collect(r, includeInactive);
+			foreach (Transform ch in transform.children) ch.gameObject.Collect(r, includeInactive, false);
 		}
 
 		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }

@@ -91,12 +91,12 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void SendMessage(GameObject go, string method, object arg)
+		internal static void SendMessage(GameObject go, string method, object arg, bool toDisabled = false)
 		{
 			foreach (Component c in go.comps.ToArray())
 			{
 				Behaviour b = c as Behaviour;
-				if (b == null || b.enabled) Call(c, method, arg, true);
+				if (b == null || b.enabled || toDisabled) Call(c, method, arg, true);
 			}
 		}
 

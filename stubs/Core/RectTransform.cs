@@ -69,7 +69,8 @@ namespace UnityEngine
 			return new Vector3(p.x - Screen.width * pivot.x, p.y - Screen.height * pivot.y, p.z);
 		}
 
-		// bottom-left, top-left, top-right, bottom-right, in screen pixels
+		// bottom-left, top-left, top-right, bottom-right, in screen pixels; in the camera's world space
+		// (at its plane distance) under a canvas drawn by a camera
 		public void GetWorldCorners(Vector3[] c)
 		{
 			Rect r = rect;
@@ -77,6 +78,10 @@ namespace UnityEngine
 			c[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
 			c[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
 			c[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
+			Canvas canvas = null;
+			for (Transform t = this; t != null; t = t.parent) { Canvas k = t.GetComponent<Canvas>(); if (k != null) canvas = k; }
+			if (canvas != null && canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera != null)
+				for (int i = 0; i < 4; i++) c[i] = canvas.worldCamera.ScreenToWorldPoint(new Vector3(c[i].x, c[i].y, canvas.planeDistance));
 		}
 	}
 }

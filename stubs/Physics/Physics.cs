@@ -219,9 +219,9 @@ namespace UnityEngine
 		{
 			if (!self) return;
 			GameObject g = self.gameObject;
-			Host.SendMessage(g, method, arg);
+			Host.SendMessage(g, method, arg, true);   // physics messages reach disabled scripts too
 			Rigidbody r = self.attachedRigidbody;
-			if (r != null && r.gameObject != g) Host.SendMessage(r.gameObject, method, arg);
+			if (r != null && r.gameObject != g) Host.SendMessage(r.gameObject, method, arg, true);
 		}
 
 		// whether a and b overlap; one contact point and the normal pointing from b towards a
