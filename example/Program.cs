@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// The example host: builds the scene, runs the game a second, then runs typed commands from
-/// standard input until its end. Options: --prefs FILE, --platform NAME, --screen WxH.
+/// standard input until its end. Options: --prefs FILE, --platform NAME, --screen WxH,
+/// --version-server MINBUILD (the game's version server on this machine answers MINBUILD).
 /// </summary>
 static partial class Program
 {
@@ -26,7 +27,26 @@ static partial class Program
 		{ "touch", new Command("down|move|up ID X Y", "put finger ID down, move it or lift it (pixels)", TouchCmd) },
 		{ "joy", new Command("connect NAME | axis J AXIS VALUE | button J B down|up", "connect joystick J (from 1), move its axis (1..10) or press its button (0..19)", Joy) },
 		{ "press", new Command("OBJECT COMPONENT METHOD [ARG]", "call a public method of a named object's component, as a UI button does", Press) },
+		{ "wait", new Command("SECONDS", "run frames paced to the wall clock (the version check and the ads count real time)", Wait) },
+		{ "focus", new Command("in|out", "the game window gains or loses focus", Focus) },
+		{ "version", new Command("", "print the version check, the ask box, the ad calls and the money", a => VersionState()) },
+		{ "weather", new Command("[NAME|random]", "make a weather preset current (Day, Fog, Night) or step to the next now and then; print the world", WeatherCmd) },
+		{ "release", new Command("", "run the release checks over the level and its prefabs", Release) },
+		{ "looks", new Command("[shadows]", "print each car's paint, materials, shadows and engine sound; shadows switches each car's shadow LOD", Looks) },
+		{ "tools", new Command("textures|curve|gizmo|lines|roll [CAR]", "texture overview, curve printer, gizmo cube, screen lines (TestRotateLocal), Space roll of a car (Test_RollingForCar; player 1's control by default)", Tools) },
 		{ "state", new Command("", "print each player's state", a => State()) },
+		{ "drive", new Command("[PLAYER]", "print the player's car (engine, lights, door) and camera (slot, fov, pose)", Drive) },
+		{ "race", new Command("start NAME | stop", "start a time race by name (as the race menu would) or stop the one under way", RaceCmd) },
+		{ "damage", new Command("rocket|mine|bron|fix|show", "hit player 1's car (or the parked DamageCar) as a rocket or mine does, show its shield, fix it or show it", Damage) },
+		{ "players", new Command("[N]", "set the split-screen player count (1..4; player 1 keyboard, the others joysticks 1..3, connect them first), as the game's menu would; print each player's view and input", Players) },
+		{ "settings", new Command("", "list the open settings page's widgets: label, value, centre on the screen (click it with the mouse)", SettingsPage) },
+		{ "touchs", new Command("", "print player 1's touch controls: layout, centre on the screen, pressed", TouchsState) },
+		{ "wheel", new Command("ITEM", "pick a weapon wheel item (e.g. Car_Fix, Car_Weapones): hold Select, move the mouse to it, let go", Wheel) },
+		{ "weapons", new Command("", "print every car's health, kills, nitro and weapons, the mines lying, the money and the escape menu", a => WeaponsState()) },
+		{ "traffic", new Command("", "print the traffic pools (used, free) and each car and person in use: position, speed, next waypoint", a => TrafficState()) },
+		{ "click", new Command("NAME", "click a shown UI control by name (garage, buy menu; a paint sprite by its sprite's name), as the mouse would", ClickCmd) },
+		{ "set", new Command("NAME VALUE | NAME R G B", "drag a shown slider to VALUE or pick a colour (0..1) for a colour control", SetCmd) },
+		{ "look", new Command("", "print player 1's car look, paint layers, the garage and buy menu and the shown UI controls", a => LookState()) },
 		{ "help", new Command("", "list the commands", a => Help()) },
 	};
 
@@ -51,9 +71,11 @@ static partial class Program
 				w = int.Parse(wh[0]);
 				h = int.Parse(wh[1]);
 			}
+			else if (args[i] == "--version-server")
+				VersionServerOption(args[i + 1]);
 			else
 			{
-				Console.Error.WriteLine("usage: example [--prefs FILE] [--platform NAME] [--screen WxH]");
+				Console.Error.WriteLine("usage: example [--prefs FILE] [--platform NAME] [--screen WxH] [--version-server MINBUILD]");
 				return 1;
 			}
 		}
@@ -149,7 +171,7 @@ static partial class Program
 		Touch t;
 		bool had = touches.TryGetValue(id, out t);
 		if (a[0] == "down")
-			t = new Touch { fingerId = id, position = p, tapCount = 1, phase = TouchPhase.Began };
+			t = new Touch { fingerId = id, position = p, tapCount = TapCount(p), phase = TouchPhase.Began };
 		else if (!had)
 			throw new ArgumentException("finger " + id + " is not down");
 		else
@@ -199,6 +221,7 @@ static partial class Program
 		for (int i = 0; i < 4; i++)
 			if (SceneBuilder.Player(i))
 				PrintPlayer(i);
+		RaceState();
 	}
 
 	/// <summary>What player i controls, where, how fast, its health, weapons, money and race progress.</summary>
@@ -223,7 +246,7 @@ static partial class Program
 		}
 		Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
 			"player {0}: controls {1} ({2}) at ({3:0.00}, {4:0.00}, {5:0.00}) speed {6:0.0} km/h health {7} weapons [{8}] money {9} race {10}",
-			i + 1, c.name, c.GetType().Name, p.x, p.y, p.z, speed, c.live, weapons, Money.Count, race));
+			i + 1, c.name, c.GetType().Name, p.x, p.y, p.z, speed, c.live, weapons, Money.Count, race) + DamageState(c));
 	}
 
 	static void Help()

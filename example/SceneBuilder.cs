@@ -43,6 +43,14 @@ public partial class SceneBuilder
 		b.Globals();
 		b.ControlArrays();
 		b.SplitScreenRoot();
+		b.DamagePart();
+		b.DrivingPart();
+		b.WeaponsPart();
+		b.VersionPart();
+		b.RacePart();
+		b.TrafficPart();
+		b.WorldPart();
+		b.GaragePart();     // after the parts that add to the car prefab: every car gets its look
 		b.NuligineRoot();   // made last, so it wakes after every other object of the level
 		foreach (GameObject go in b.roots)
 			go.SetActive(true);
@@ -171,16 +179,16 @@ public partial class SceneBuilder
 		s.music = new AudioMixerGroup(mixer, "Music");
 
 		GameObject loc = Root("LocalizationManager", Vector3.zero);
-		loc.AddComponent<LocalizationManager>().data = LanguageData();
+		loc.AddComponent<LocalizationManager>().data = DataFile("Localization.txt");
 	}
 
-	/// <summary>The game's text data file, found beside the game's sources or the program.</summary>
-	static TextAsset LanguageData()
+	/// <summary>A data file that ships with the game (src/NAME), found above the program or the current folder.</summary>
+	static TextAsset DataFile(string name)
 	{
 		foreach (string dir in new[] { System.AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 			for (DirectoryInfo d = new DirectoryInfo(dir); d != null; d = d.Parent)
 			{
-				string path = Path.Combine(d.FullName, "src", "Localization.txt");
+				string path = Path.Combine(d.FullName, "src", name);
 				if (File.Exists(path))
 					return new TextAsset(File.ReadAllText(path));
 			}
@@ -220,6 +228,7 @@ public partial class SceneBuilder
 		nuligine.ui.menuTouchs = TouchsPrefab();
 		nuligine.ui.askBoxUI = AskBoxPrefab();
 		nuligine.ui.menuEsc = MenuEscPrefab();
+		nuligine.weapones = weaponPrefabs;
 	}
 
 	// ---------------------------------------------------------------- prefabs
@@ -310,31 +319,26 @@ public partial class SceneBuilder
 	/// <summary>
 	/// The touch controls, made on a player's view at the first touch: the stick, the buttons of
 	/// a person and of a car, and the layout editor. The default layouts (prefsFile) put each at
-	/// a share of the view from its top-left corner, smaller on bigger screens.
+	/// a share of the view from its top-left corner, smaller on bigger screens; they ship with the
+	/// game as src/TouchLayouts.xml, whose first size names the controls.
 	/// </summary>
 	static Touchs TouchsPrefab()
 	{
 		GameObject go = Prefab("Touchs", true);
 		Rect(go, Vector2.zero, Vector2.one, Center, Vector2.zero, Vector2.zero);
-		object[] layout = {
-			"dPad", 0.15f, 0.7f, InputControl.But.Camera, 0.93f, 0.1f, InputControl.But.EnterToVehice, 0.93f, 0.32f,
-			InputControl.But.Human_Weapone, 0.78f, 0.55f, InputControl.But.Human_Fire, 0.93f, 0.55f,
-			InputControl.But.Human_Run, 0.78f, 0.8f, InputControl.But.Human_Jump, 0.93f, 0.8f,
-			InputControl.But.Car_Left, 0.08f, 0.8f, InputControl.But.Car_Right, 0.24f, 0.8f,
-			InputControl.But.Car_HandBreak, 0.62f, 0.8f, InputControl.But.Car_Tormoz, 0.78f, 0.8f,
-			InputControl.But.Car_Gaz, 0.93f, 0.8f, InputControl.But.Car_Weapone, 0.78f, 0.55f,
-			InputControl.But.Car_Fire, 0.93f, 0.55f, InputControl.But.Car_Nitro, 0.62f, 0.55f };
+		go.AddComponent<Canvas>();   // its own canvas, that Touchs.Init fits to the view
+		TextAsset layouts = DataFile("TouchLayouts.xml");
+		System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+		xml.LoadXml(layouts.text);
 
 		GameObject pad = TouchItemUI(go, "dPad");
 		GameObject cursor = Child(pad, "Cursor", Vector3.zero, true);
 		Rect(cursor, Center, Center, Center, Vector2.zero, new Vector2(60, 60));
 		cursor.AddComponent<Image>();
 		pad.AddComponent<TouchDpad>().Cursor = cursor.GetComponent<RectTransform>();
-		for (int i = 3; i < layout.Length; i += 3)
-		{
-			InputControl.But but = (InputControl.But)layout[i];
-			TouchItemUI(go, but.ToString()).AddComponent<TouchBut>().but = but;
-		}
+		foreach (System.Xml.XmlNode n in xml.DocumentElement.FirstChild.ChildNodes)
+			if (n.Name != "dPad")
+				TouchItemUI(go, n.Name).AddComponent<TouchBut>().but = (InputControl.But)System.Enum.Parse(typeof(InputControl.But), n.Name);
 
 		GameObject edit = Child(go, "TouchsEdit", Vector3.zero, true);
 		Rect(edit, Vector2.zero, Vector2.one, Center, Vector2.zero, Vector2.zero);
@@ -352,17 +356,8 @@ public partial class SceneBuilder
 		te.rootButtons = rootButtons.GetComponent<RectTransform>();
 		te.size = slider;
 
-		string xml = "<root>";
-		foreach (Touchs.Inches inches in System.Enum.GetValues(typeof(Touchs.Inches)))
-		{
-			xml += "<" + inches + ">";
-			for (int i = 0; i < layout.Length; i += 3)
-				xml += string.Format(System.Globalization.CultureInfo.InvariantCulture, "<{0} x=\"{1}\" y=\"{2}\" size=\"{3}\"/>",
-					layout[i], layout[i + 1], layout[i + 2], 1 - 0.15f * (int)inches);
-			xml += "</" + inches + ">";
-		}
 		Touchs touchs = go.AddComponent<Touchs>();
-		touchs.prefsFile = new TextAsset(xml + "</root>");
+		touchs.prefsFile = layouts;
 		return touchs;
 	}
 
@@ -396,16 +391,21 @@ public partial class SceneBuilder
 		Rect(go, Vector2.zero, Vector2.one, Center, Vector2.zero, Vector2.zero);
 		MenuEsc menu = go.AddComponent<MenuEsc>();
 		menu.pages = new[] { Child(go, "Main", Vector3.zero, true), Child(go, "Settings", Vector3.zero, true), Child(go, "Money", Vector3.zero, true) };
+		SettingsPage(menu.pages[MenuEsc.pageSettings]);
 		return menu;
 	}
 
-	/// <summary>The trigger a car gets when it has none: it notes the units around it.</summary>
+	/// <summary>
+	/// The trigger a car gets when it has none: it notes the units around it, from 4 m behind the
+	/// car's centre to 12 m ahead, so that a traffic car sees the one ahead in time to stop.
+	/// </summary>
 	static ControlTriggers ControlTriggersPrefab()
 	{
 		GameObject go = Prefab("ControlTriggers");
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.isTrigger = true;
-		box.size = new Vector3(3, 2, 6);
+		box.center = new Vector3(0, 0, 4);
+		box.size = new Vector3(3, 2, 16);
 		return go.AddComponent<ControlTriggers>();
 	}
 

@@ -18,6 +18,7 @@ public class AI
 	internal InputControl input;
 	internal Type type = Type.None;
 	AI_Racing racing;
+	internal AI_Traffic traffic;
 
 	internal AI(InputControl setInput)
 	{
@@ -45,12 +46,14 @@ public class AI
 	internal void InitAiCarTraffic()
 	{
 		SetType(Type.CarTraffic);
+		traffic = new AI_Traffic(this, true);
 	}
 
 	// пешеход идёт по маршруту
 	internal void InitAiHumanTraffic()
 	{
 		SetType(Type.HumanTraffic);
+		traffic = new AI_Traffic(this, false);
 	}
 
 	// снова без мозга (гонка кончилась)
@@ -63,6 +66,7 @@ public class AI
 	{
 		type = setType;
 		racing = null;
+		traffic = null;
 		System.Array.Clear(input.aiVals, 0, input.aiVals.Length);
 	}
 
@@ -76,10 +80,9 @@ public class AI
 		{
 			racing.Update();
 		}
-		else if (type == Type.CarTraffic || type == Type.HumanTraffic)
+		else if (traffic != null)
 		{
-			throw new System.NotImplementedException("AI traffic: follow the route's blocks (AI_Trassa of type Traffic / Pedestrian) " +
-				"with Control.SetMoveToPoint and Car_Gaz / Human_Up, slow for the unit ahead (ControlTriggers.GetForwardNear)");
+			traffic.Update();
 		}
 	}
 

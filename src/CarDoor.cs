@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A car door: StartOpen turns it on its hinge (its local up axis) to openAngle or back shut.
+/// A car door, turned on its hinge (its local up axis). StartOpen(true) swings it open;
+/// StartOpen(false) shuts it, once it is fully open if it is still opening, so a person getting
+/// in or out opens it and shuts it behind them.
 /// </summary>
 public class CarDoor : MonoBehaviour
 {
@@ -11,6 +13,7 @@ public class CarDoor : MonoBehaviour
 
     Quaternion shutRot;
     float angle, toAngle;
+    bool shutWhenOpen;
 
     void Awake()
     {
@@ -19,14 +22,24 @@ public class CarDoor : MonoBehaviour
 
     internal void StartOpen(bool open)
     {
-        toAngle = open ? openAngle : 0;
+        shutWhenOpen = !open && toAngle == openAngle && angle != openAngle;
+        if (!shutWhenOpen)
+            toAngle = open ? openAngle : 0;
     }
 
     void Update()
     {
         if (angle == toAngle)
-            return;
+        {
+            if (!shutWhenOpen)
+                return;
+            shutWhenOpen = false;
+            toAngle = 0;
+        }
         angle = nuBase.FloatStep(angle, toAngle, speed * Time.deltaTime);
+        // Lands exactly on the target, whatever float rounding left.
+        if (Mathf.Abs(angle - toAngle) < 0.01f)
+            angle = toAngle;
         transform.localRotation = shutRot * Quaternion.Euler(0, angle, 0);
     }
 }

@@ -188,7 +188,8 @@ public class CarGarageUI : MonoBehaviour {
         car.FixIt();
     }
     public void Finish() {
-
+        SetEditItem(null);
+        EventCarGarage.SaveLoadCar(car, true);
         GameObject.Destroy(gameObject);
     }
     void CarPaint_EditItemToUI() {

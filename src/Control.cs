@@ -90,7 +90,11 @@ public class Control : MonoBehaviour, InputControl.IEvent
 	internal virtual bool ParentSayNeedExit() { return false; }
 	internal bool Intersection(Control with)
 	{
-		return false;
+		// Another car's box against this one's (people and the unit itself never overlap it).
+		if(with == this || !with.ToCar()) return false;
+		bbox.Update();
+		with.bbox.Update();
+		return bbox.Intersection(with.bbox);
 	}
 	internal void UpdateBBOX() 
 	{

@@ -70,6 +70,8 @@ public class Nuligine : MonoBehaviour
 
     void Update()
     {
+        // The frame's time that TrafficItem compares (nothing else sets it).
+        nTime.curFrameTime = nTime.Game;
         SettingsValues.me.Update();
         hCursor.UpMiddleMouseButton();
         hCamera.UpdateCamerasInfo();

@@ -196,17 +196,34 @@ public class PlayerControl : Control
         InputControl myInput = input;
         SetParentControl(car);
         myInput.SetCurrent(car);
+        // Gets in through the door, which shuts behind it.
+        CarDoor door = car.GetComponentInChildren<CarDoor>();
+        if (door)
+        {
+            door.StartOpen(true);
+            door.StartOpen(false);
+        }
     }
 
     /// <summary>
-    /// Seated the person becomes a kinematic child of its car at seatPos; unseated it is free
-    /// where it is.
+    /// Seated the person becomes a kinematic child of its car at seatPos, its colliders off so it
+    /// does not hit the car around it; unseated it is free where it is.
     /// </summary>
     internal override void SetParentControl(Control _parent)
     {
+        CarControl leftCar = parent_control ? parent_control.ToCar() : null;
         base.SetParentControl(_parent);
         bool seated = parent_control != null;
+        // A car left by its AI driver (traffic back to the pool) keeps neither its input nor its
+        // pedals, so it stands when it is parked again without one.
+        if (leftCar && !seated && leftCar.input && !leftCar.input.isUser())
+        {
+            leftCar.input.SetCurrent(null);
+            leftCar.ph_car.user_input.PlayerExit();
+        }
         body.isKinematic = seated;
+        foreach (Collider col in GetComponents<Collider>())
+            col.enabled = !seated;
         transform.SetParent(seated ? parent_control.transform : null);
         if (seated)
         {

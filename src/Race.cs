@@ -17,8 +17,8 @@ public class Race : MonoBehaviour
 	List<InputControl> aiRacers = new List<InputControl>();
 
 	/// <summary>
-	/// Users come first on the start poses (each must already sit in a car), AI cars from the
-	/// car pool take the poses left, each driven by an AI input of its own.
+	/// Users come first on the start poses (one on foot gets a car of the pool) and get the race
+	/// HUD; AI cars from the car pool take the poses left, each driven by an AI input of its own.
 	/// </summary>
 	internal void StartRace()
 	{
@@ -31,6 +31,7 @@ public class Race : MonoBehaviour
 		aiRacers.Clear();
 
 		Transform[] poses = trassa_select.startRacePoses;
+		ControlArray cars = ControlArray.byType(ControlArray.Type.Car);
 		int iPos = 0;
 		for (int i = 0; i < InputControl.inputs.Count && iPos < poses.Length; i++)
 		{
@@ -40,17 +41,36 @@ public class Race : MonoBehaviour
 				continue;
 			}
 			CarControl car = input.current as CarControl;
+			PlayerControl person = input.current as PlayerControl;
+			if (!car && person && cars)
+			{
+				// a user on foot races in a car of the pool, seated as EnterToVehice does
+				TrafficItem item = cars.GetOrCreate();
+				if (!item)
+				{
+					break;
+				}
+				item.EnalbeCar(null, poses[iPos].position, poses[iPos].rotation);
+				car = (CarControl)item.control;
+				person.SetParentControl(car);
+				input.SetCurrent(car);
+			}
 			if (!car)
 			{
-				throw new System.NotImplementedException("Race: a user on foot needs a car to race in");
+				continue;
 			}
 			car.Align(poses[iPos].position, poses[iPos].rotation);
 			nHelp.ResetForces(car.body);
 			iPos++;
 			AddRacer(input);
+			if (!input.ui.race)
+			{
+				input.ui.race = new GameObject("RaceUI").AddComponent<InputControl.RaceUI>();
+				input.ui.race.transform.SetParent(input.rectUI);
+			}
+			input.ui.race.UpShowGui();
 		}
 
-		ControlArray cars = ControlArray.byType(ControlArray.Type.Car);
 		for (; cars && iPos < poses.Length; iPos++)
 		{
 			TrafficItem item = cars.GetOrCreate();
@@ -59,6 +79,7 @@ public class Race : MonoBehaviour
 				break;
 			}
 			item.EnalbeCar(null, poses[iPos].position, poses[iPos].rotation);
+			item.control.UpBodyInfo();   // its progress counts from the start pose at once
 			InputControl input = new GameObject("AI Racer [" + (iPos + 1) + "]").AddComponent<InputControl>();
 			input.type = InputControl.Type.Ai;
 			input.SetCurrent(item.control);
@@ -67,10 +88,40 @@ public class Race : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A racer counts its progress and races armed: its car's weapons (WeaponeSetup) are made and
+	/// filled, and CarToFire picks its targets.
+	/// </summary>
 	void AddRacer(InputControl input)
 	{
 		racers.Add(input);
 		input.ai.InitAiRacing(trassa_select);
+		Control car = input.current;
+		if (!car.GetComponent<CarToFire>())
+		{
+			car.gameObject.AddComponent<CarToFire>();
+		}
+		WeaponeSetup[] setups = car.GetComponentsInChildren<WeaponeSetup>();
+		for (int i = 0; i < setups.Length; i++)
+		{
+			if (!setups[i].created)
+			{
+				setups[i].Create();
+			}
+		}
+		for (int i = 0; i < car.weapones.Count; i++)
+		{
+			car.weapones[i].RaceFill();
+		}
+	}
+
+	// оружие гонки уходит с машины (нитро остаётся)
+	static void DisarmAfterRace(Control car)
+	{
+		for (int i = car.weapones.Count - 1; i >= 0; i--)
+		{
+			car.weapones[i].DestroyAfterRace();
+		}
 	}
 
 	void Update()
@@ -119,9 +170,17 @@ public class Race : MonoBehaviour
 		isFinalLap = false;
 		for (int i = 0; i < racers.Count; i++)
 		{
+			if (racers[i] && racers[i].current)
+			{
+				DisarmAfterRace(racers[i].current);
+			}
 			if (racers[i] && racers[i].isUser())
 			{
 				racers[i].ai.StopAi();
+				if (racers[i].ui.race)
+				{
+					Destroy(racers[i].ui.race.gameObject);
+				}
 			}
 		}
 		for (int i = 0; i < aiRacers.Count; i++)

@@ -14,6 +14,7 @@ public class TexSizes : MonoBehaviour {
 	void Update () {
 		if(!print)return;
 		print = false;
+		list = new List<Texture>(Resources.FindObjectsOfTypeAll<Texture>());
 	}
 
 	void OnGUI()

@@ -53,6 +53,7 @@ public class Touchs : MonoBehaviour
 
 
         edit.Init(this, input);
+        curInches = GetCurInches();
         Update();
 
         Canvas canvas = GetComponentInParent<Canvas>();
@@ -60,7 +61,6 @@ public class Touchs : MonoBehaviour
         canvas.GetComponent<RectTransform>().FillFull();
         
 
-        curInches = GetCurInches();
         LoadDef();
         LoadCustom();
     }

@@ -134,6 +134,7 @@ public class TrafficItem : MonoBehaviour {
 		var rdView = control.GetComponent<RandomView>();
 		if(rdView != null)
 			rdView.ChangeView();
+		EventCarGarage.SaveLoadCar(control, false);
 
 		var pc = (control as PlayerControl);
 		if(pc)

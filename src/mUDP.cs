@@ -6,7 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 
 /// <summary>
-/// Sends one ASCII UDP datagram to a fixed address; errors are only logged.
+/// Sends one ASCII UDP datagram to the game server address of the ServerUDP setting; errors are
+/// only logged.
 /// </summary>
 class mUDP
 {    
@@ -16,7 +17,7 @@ class mUDP
         {
             IPAddress ip;
             Byte[] sendBytes = Encoding.ASCII.GetBytes(data);
-            if (IPAddress.TryParse("203.0.113.10", out ip))
+            if (IPAddress.TryParse(Environment.GetEnvironmentVariable(ServerUDP.addressSetting), out ip))
             {
                 // A new client is made per call and not closed here.
                 new UdpClient().Send(sendBytes, sendBytes.Length, new IPEndPoint(ip, usePort));

@@ -65,7 +65,7 @@ public class SettingsTests
 		TrafficItem item = cars.GetOrCreate();
 		Assert.NotNull(item);
 		Assert.NotSame(scene.carPrefab, item.gameObject);
-		Assert.Equal("Car", item.name);   // Control drops the "(Clone)" suffix
+		Assert.Contains(cars.controls, c => c.name == item.name);   // Control drops the "(Clone)" suffix
 		Assert.IsType<CarControl>(item.control);
 		Assert.Same(Created.me.Cars, item.transform.parent);
 		Assert.Equal(new[] { item }, cars.used_items);

@@ -42,6 +42,9 @@ namespace UnityEngine
 
 		public static void Frames(int n, float dt = 1f / 60f) { for (int i = 0; i < n; i++) Frame(dt); }
 
+		// the player gains or loses focus: OnApplicationFocus(focus) to the behaviours of active scene objects, disabled ones too
+		public static void ApplicationFocus(bool focus) { foreach (MonoBehaviour m in Object.AllLive<MonoBehaviour>()) if (m.gameObject.activeInHierarchy) Call(m, "OnApplicationFocus", focus); }
+
 		public static void Frame(float dt = 1f / 60f)
 		{
 			Time.frameCount++;

@@ -183,7 +183,10 @@ namespace UnityEngine
 				foreach (DictionaryEntry e in (IDictionary)v) n[MapValue(e.Key, map, serialized)] = MapValue(e.Value, map, serialized);
 				return n;
 			}
-			if (serialized && t.IsSerializable && t.Assembly != typeof(object).Assembly && !(t.IsValueType && t.Assembly == typeof(Object).Assembly))
+			// where Unity does not serialize, a clone gets the field initializer's value: a game class held there is
+			// copied as well, never shared with the original (each car its own input and dent data)
+			bool own = !serialized && !t.IsValueType && t.Assembly != typeof(Object).Assembly && !t.Assembly.GetName().Name.StartsWith("System");
+			if ((serialized && t.IsSerializable || own) && t.Assembly != typeof(object).Assembly && !(t.IsValueType && t.Assembly == typeof(Object).Assembly))
 			{
 				object c = t.IsValueType ? v : ShallowCopy(v, map);
 				CopyFields(c, map);
