@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Races and pickups (jobs 10, 7): a closed race track of waypoints east of the spawn (start line
 /// at (200, 0, -50), driven towards +x), four start poses behind the line, the fire zone just past
-/// it, bonuses and a bonus box on the track, RaceSettings, and the TimeRaces container with the
-/// time race "Race1" (two laps), kept inactive until started by name.
+/// it, bonuses and a bonus box on the track (RaceSettings comes with SceneDamage), and the
+/// TimeRaces container with the time race "Race1" (two laps), kept inactive until started by name.
 /// </summary>
 public partial class SceneBuilder
 {
@@ -51,13 +51,11 @@ public partial class SceneBuilder
 		zone.AddComponent<RaceFireZone>();
 
 		RaceBonus("BonusKey", Bonus.BonusType.BonusKey, new Vector3(280, 1, 0));
-		RaceBonus("BonusBron", Bonus.BonusType.BonusBron, new Vector3(222, 1, 50));
+		RaceBonus("BonusBron", Bonus.BonusType.BonusBron, new Vector3(215, 1, 46));
 		RaceBonus("BonusBullet", Bonus.BonusType.BonusBullet, new Vector3(120, 1, 0));
 		GameObject box = Root("BonusBox", new Vector3(230, 0.5f, -48));
 		box.AddComponent<BoxCollider>();
 		box.AddComponent<BonusBox>().type = Bonus.BonusType.BonusBullet;
-
-		Root("RaceSettings", Vector3.zero).AddComponent<RaceSettings>().RespauMaterial = new Material(Shader.Find("Standard")) { name = "Ghost" };
 
 		GameObject races = Root("TimeRaces", Vector3.zero);
 		GameObject race = Child(races, "Race1", Vector3.zero);

@@ -1,10 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Traffic (job 11), west of the spawn: a one-way traffic loop of four waypoints (driven anticlockwise
+/// Traffic (job 11), west of the spawn: a one-way traffic loop of four waypoints (anticlockwise
 /// seen from above: north along x = -120, west, south along x = -220, east), a pedestrian route
-/// along the loop's east side (x = -112, either way), the car and person spawners, and a
-/// roadside Spawn point that parks a car of CostK 0..50 (the scene's car is 0).
+/// along the loop's east side (x = -112, walked either way), the car spawner (at most 4 cars,
+/// from 40 m) and the person spawner (at most 8 people, drivers included, from 20 m), and a
+/// roadside Spawn point that parks a car of CostK 10..30 (in the cars' pool: the showroom's
+/// Sport). Traffic comes only while the camera is near: run west from the spawn (~1300 frames).
 /// </summary>
 public partial class SceneBuilder
 {
@@ -24,8 +26,8 @@ public partial class SceneBuilder
 		GameObject go = Root("TrafficSpawn", trafficSpawnPos);
 		go.AddComponent<MeshRenderer>();
 		Spawn spawn = go.AddComponent<Spawn>();
-		spawn.minK = 0;
-		spawn.maxK = 50;
+		spawn.minK = 10;
+		spawn.maxK = 30;
 	}
 
 	/// <summary>Waypoints linked in order (closed: the last back to the first), from traffic_ids[0].</summary>

@@ -96,7 +96,8 @@ public class AI_Racing
 	/// Rays from the car over the borders of the blocks around it (the one before, this one, three
 	/// ahead); the best point is where it steers (Control.SetMoveToPoint). Full throttle unless the
 	/// car is faster than the free way ahead allows (6 m/s plus 0.3 per metre), then the brake.
-	/// Off the track it heads back to the track's next waypoint. No progress for 4 s (stuck, turned round) respawns the car on the track.
+	/// Off the track it heads back to the track's next waypoint. No progress for 4 s (stuck,
+	/// turned round) respawns the car on the track.
 	/// </summary>
 	void Drive(Control control)
 	{

@@ -145,14 +145,14 @@ public class RaceTests
 		Assert.Equal(3, ControlArray.byType(ControlArray.Type.Car).free_items.Count(i => !i.gameObject.activeSelf));
 	}
 
-	/// <summary>CarToFire aims only ahead: on the grid the racer behind the player aims at it, the one in front at nobody.</summary>
+	/// <summary>CarToFire aims only ahead: on the grid the racer behind the player aims at it, the one beside it (front row) at nobody.</summary>
 	[Fact]
 	public void TargetsAreChosenAheadOnly()
 	{
 		StartRace(1);
 		Host.Frames(6);
-		Control player = Race.me.racers[0].current, front = Race.me.racers[1].current, behind = Race.me.racers[2].current;
+		Control player = Race.me.racers[0].current, beside = Race.me.racers[1].current, behind = Race.me.racers[2].current;
 		Assert.Same(player, behind.to_fire);
-		Assert.Null(front.to_fire);
+		Assert.Null(beside.to_fire);
 	}
 }

@@ -28,8 +28,9 @@ public class TrafficTests
 	}
 
 	/// <summary>
-	/// Job 11: by the road, cars with drivers and walking people appear on their routes and go
-	/// along them; once the player is far away they all go back to the pools.
+	/// Job 11: by the road, cars with drivers (each with its own random look) and walking people
+	/// appear on their routes and go along them; once the player is far away they all go back to
+	/// the pools.
 	/// </summary>
 	[Fact]
 	public void TrafficFillsTheRoutesMovesAlongThemAndGoesBackFarAway()
@@ -50,6 +51,8 @@ public class TrafficTests
 		{
 			Vector3 p = cars[i].transform.position;
 			Assert.True(cars[i].control.child_controls.Count == 1, "a car without its driver");
+			Control prefab = Pool(ControlArray.Type.Car).controls.First(c => c.name == cars[i].control.name);
+			Assert.NotEqual(prefab.GetComponent<CarMaterial>().body.color, cars[i].GetComponent<CarMaterial>().body.color);
 			Assert.True(OffRoute(scene.trafficRoute, p) < 3 && (p - carsWere[i]).magnitude > 5, "car " + carsWere[i] + " -> " + p);
 		}
 		for (int i = 0; i < walkers.Length; i++)
@@ -62,7 +65,7 @@ public class TrafficTests
 		Host.Frames(120);
 		Assert.Empty(Pool(ControlArray.Type.Car).used_items);
 		Assert.Empty(Pool(ControlArray.Type.Human).used_items);
-		Assert.Equal(cars.Length, Pool(ControlArray.Type.Car).free_items.Count);
+		Assert.True(Pool(ControlArray.Type.Car).free_items.Count >= cars.Length);
 	}
 
 	/// <summary>
@@ -133,8 +136,9 @@ public class TrafficTests
 		spawn.minK = 15;
 		spawn.maxK = 25;
 		Host.Frames(30);
+		// Traffic cars, put back while they speed up, fill the free list.
 		PutPlayer(byTheRoad, -90);
-		Host.Frames(240);
+		Host.Frames(80);
 		foreach (TrafficItem item in cars.used_items.ToArray())
 			item.Disable();
 		int made = cars.CreatedCountByType.Sum();
