@@ -55,7 +55,7 @@ public class Spawn : MonoBehaviour
 			if (state == State.Unknow) {
 				if ( dist < 120) {
 					// Range(0, 3) above 1.5 gives about half the points a car.
-					state = mRandom.Range(0, 3) > 1.5f ? State.WillCreate : State.WillSkip;
+					state = mRandom.Range(0f, 3f) > 1.5f ? State.WillCreate : State.WillSkip;
 					skipCount = state == State.Created ? 5 : skipCount;
 				}
 				
