@@ -7,16 +7,7 @@ using UnityEngine;
 /// </summary>
 public class AI
 {
-	internal enum Type
-	{
-		None,
-		CarTraffic,
-		HumanTraffic,
-		Racing
-	}
-
 	internal InputControl input;
-	internal Type type = Type.None;
 	AI_Racing racing;
 	internal AI_Traffic traffic;
 
@@ -38,33 +29,32 @@ public class AI
 	// гонщик на трассе trassa (для игрока только счёт пройденного)
 	internal void InitAiRacing(AI_Trassa trassa)
 	{
-		SetType(Type.Racing);
+		Clear();
 		racing = new AI_Racing(this, trassa);
 	}
 
 	// машина трафика едет по маршруту
 	internal void InitAiCarTraffic()
 	{
-		SetType(Type.CarTraffic);
+		Clear();
 		traffic = new AI_Traffic(this, true);
 	}
 
 	// пешеход идёт по маршруту
 	internal void InitAiHumanTraffic()
 	{
-		SetType(Type.HumanTraffic);
+		Clear();
 		traffic = new AI_Traffic(this, false);
 	}
 
 	// снова без мозга (гонка кончилась)
 	internal void StopAi()
 	{
-		SetType(Type.None);
+		Clear();
 	}
 
-	void SetType(Type setType)
+	void Clear()
 	{
-		type = setType;
 		racing = null;
 		traffic = null;
 		System.Array.Clear(input.aiVals, 0, input.aiVals.Length);

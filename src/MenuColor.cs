@@ -24,11 +24,6 @@ public class MenuColor : MenuButton
 		}
 	}
 
-	protected override bool isContainValue()
-	{
-		return true;
-	}
-
 	internal override void SetContentActive(bool set)
 	{
 		if (picker)

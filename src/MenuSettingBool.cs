@@ -22,11 +22,6 @@ public class MenuSettingBool : MenuButton
 		}
 	}
 
-	protected override bool isContainValue()
-	{
-		return true;
-	}
-
 	protected override void Press()
 	{
 		SetBool(!value);

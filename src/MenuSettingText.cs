@@ -1,4 +1,3 @@
-using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
@@ -22,11 +21,6 @@ public class MenuSettingText : MenuButton
 		{
 			text.text = set;
 		}
-	}
-
-	protected override bool isContainValue()
-	{
-		return true;
 	}
 
 	protected override void Press()

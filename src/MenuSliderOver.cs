@@ -1,4 +1,3 @@
-using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
@@ -31,11 +30,6 @@ public class MenuSliderOver : MenuButton
 	internal void SetValue(string set)
 	{
 		SetCur(set.ToFloatSafe());
-	}
-
-	protected override bool isContainValue()
-	{
-		return true;
 	}
 
 	void UpText()

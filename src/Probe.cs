@@ -9,7 +9,7 @@ public static class Probe
     /// Renders every reflection probe of the scene again, e.g. after the weather changed the
     /// lighting.
     /// </summary>
-    public static void UpReflectionProbs()
+    internal static void UpReflectionProbs()
     {
         var probes = Object.FindObjectsOfType<ReflectionProbe>();
         for (int i = 0; i < probes.Length; i++)

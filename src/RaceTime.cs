@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// A race kept inactive under a TimeRaces container and found there by name; activating it
 /// starts the race, deactivating it (or its end) stops it.

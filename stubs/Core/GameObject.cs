@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) { this.name = name; AddComponent<Transform>(); }
-		public GameObject(string name, params Type[] components) : this(name) { foreach (Type t in components) AddComponent(t); }
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return (Transform)comps[0]; } }
@@ -22,7 +21,6 @@ namespace UnityEngine
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !isAsset && !destroyed && (transform.parentTr == null || transform.parentTr.gameObject.activeInHierarchy); } }
 		internal bool InAsset { get { return isAsset || transform.parentTr != null && transform.parentTr.gameObject.InAsset; } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -63,8 +61,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
 			if (type == typeof(RectTransform) && comps.Count > 0 && comps[0].GetType() == typeof(Transform))
@@ -93,11 +90,10 @@ namespace UnityEngine
 			foreach (Transform ch in transform.children) ch.gameObject.Collect(r, includeInactive, false);
 		}
 
-		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive)
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = transform; t != null; t = t.parentTr)
-				if (includeInactive || t.gameObject.activeInHierarchy) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
+				if (t.gameObject.activeInHierarchy) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
 			return default(T);
 		}
 	}

@@ -94,13 +94,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void SendMessage(GameObject go, string method, object arg, bool toDisabled = false)
+		// to every script of go, disabled ones too (as Unity does for physics messages)
+		internal static void SendMessage(GameObject go, string method, object arg)
 		{
-			foreach (Component c in go.comps.ToArray())
-			{
-				Behaviour b = c as Behaviour;
-				if (b == null || b.enabled || toDisabled) Call(c, method, arg, true);
-			}
+			foreach (Component c in go.comps.ToArray()) Call(c, method, arg);
 		}
 
 		static Dictionary<KeyValuePair<Type, string>, MethodInfo> methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
@@ -118,7 +115,7 @@ namespace UnityEngine
 		}
 
 		// calls a message on a MonoBehaviour; an exception is logged and the loop goes on, as in Unity
-		internal static void Call(Component c, string name, object arg = null, bool withArg = false)
+		internal static void Call(Component c, string name, object arg = null)
 		{
 			if (!(c is MonoBehaviour)) return;
 			MethodInfo m = Find(c.GetType(), name);

@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Vector2 mouseDelta;
 		static Touch[] touchList = new Touch[0];
@@ -28,7 +28,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
 		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
 
@@ -52,7 +51,7 @@ namespace UnityEngine
 		public static void SetKey(KeyCode k, bool pressed)
 		{
 			if (pressed) { if (held.Add(k)) down.Add(k); }
-			else if (held.Remove(k)) up.Add(k);
+			else held.Remove(k);
 		}
 		public static void SetMouseButton(int b, bool pressed) { SetKey(KeyCode.Mouse0 + b, pressed); }
 		public static void SetMousePosition(Vector3 p) { mouseDelta += (Vector2)(p - mousePosition); mousePosition = p; }
@@ -60,7 +59,7 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] t) { touchList = (Touch[])t.Clone(); }
 		public static void SetJoystickNames(params string[] names) { joysticks = (string[])names.Clone(); }
 
-		internal static void EndFrame() { down.Clear(); up.Clear(); mouseDelta = Vector2.zero; }
+		internal static void EndFrame() { down.Clear(); mouseDelta = Vector2.zero; }
 		internal static void Reset()
 		{
 			held.Clear(); EndFrame(); axes.Clear(); touchList = new Touch[0]; joysticks = new string[0];

@@ -6,11 +6,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
-		public int value;
-
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-
 		// kept across Host.Reset: the game caches the indices in static fields
 		public static int NameToLayer(string name)
 		{

@@ -38,14 +38,13 @@ namespace UnityEngine
 		}
 
 		// --- Destroy ---
-		internal static List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+		internal static List<Object> pendingDestroy = new List<Object>();
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
 			if (Dead(obj) || obj.destroyPending) return;
-			if (t <= 0f) obj.destroyPending = true;
-			pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			obj.destroyPending = true;
+			pendingDestroy.Add(obj);
 		}
 		public static void DestroyImmediate(Object obj) { if (!Dead(obj)) obj.DestroyNow(); }
 
@@ -54,10 +53,9 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < pendingDestroy.Count; i++)
 			{
-				var p = pendingDestroy[i];
-				if (p.Value > Time.time && !p.Key.destroyPending) continue;
+				Object o = pendingDestroy[i];
 				pendingDestroy.RemoveAt(i--);
-				if (!p.Key.destroyed) p.Key.DestroyNow();
+				if (!o.destroyed) o.DestroyNow();
 			}
 		}
 

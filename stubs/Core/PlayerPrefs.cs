@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine): keys kept in the file the host names (Host.Reset), written on each change.
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -13,13 +12,10 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return keys.ContainsKey(key); }
 		public static int GetInt(string key, int def = 0) { object v; return keys.TryGetValue(key, out v) && v is int ? (int)v : def; }
-		public static float GetFloat(string key, float def = 0f) { object v; return keys.TryGetValue(key, out v) && v is float ? (float)v : def; }
 		public static string GetString(string key, string def = "") { object v; return keys.TryGetValue(key, out v) && v is string ? (string)v : def; }
 		public static void SetInt(string key, int v) { keys[key] = v; Save(); }
-		public static void SetFloat(string key, float v) { keys[key] = v; Save(); }
 		public static void SetString(string key, string v) { keys[key] = v ?? ""; Save(); }
 		public static void DeleteKey(string key) { keys.Remove(key); Save(); }
-		public static void DeleteAll() { keys.Clear(); Save(); }
 
 		// one line per key: type letter, tab, escaped key, tab, escaped value
 		public static void Save()
@@ -28,9 +24,8 @@ namespace UnityEngine
 			var sb = new StringBuilder();
 			foreach (var kv in keys)
 			{
-				string t = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : kv.Value.ToString();
-				sb.Append(t).Append('\t').Append(Esc(kv.Key)).Append('\t').Append(Esc(v)).Append('\n');
+				string t = kv.Value is int ? "i" : "s";
+				sb.Append(t).Append('\t').Append(Esc(kv.Key)).Append('\t').Append(Esc(kv.Value.ToString())).Append('\n');
 			}
 			File.WriteAllText(path, sb.ToString());
 		}
@@ -45,7 +40,7 @@ namespace UnityEngine
 				string[] p = line.Split('\t');
 				if (p.Length != 3) continue;
 				string v = Unesc(p[2]);
-				keys[Unesc(p[1])] = p[0] == "i" ? (object)int.Parse(v) : p[0] == "f" ? (object)float.Parse(v, CultureInfo.InvariantCulture) : v;
+				keys[Unesc(p[1])] = p[0] == "i" ? (object)int.Parse(v) : v;
 			}
 		}
 

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static int height { get; private set; }
 		public static bool fullScreen { get; set; }
 		public static float dpi { get; set; }
-		public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height } }; } }
 
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 		internal static void Reset() { SetResolution(1280, 720, false); dpi = 96f; Display.displays = new[] { new Display() }; }
@@ -24,7 +23,5 @@ namespace UnityEngine
 	{
 		public static Display[] displays = { new Display() };
 		public int systemWidth = 1280, systemHeight = 720;
-		public bool active;
-		public void Activate() { active = true; }
 	}
 }

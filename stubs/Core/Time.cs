@@ -7,7 +7,6 @@ namespace UnityEngine
 		internal static float dt, unscaledDt;
 		internal static bool inFixed;
 		public static float time { get { return (float)(inFixed ? fixedT : t); } }
-		public static float fixedTime { get { return (float)fixedT; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
 		public static float unscaledDeltaTime { get { return unscaledDt; } }
 		public static float realtimeSinceStartup { get { return (float)real; } }

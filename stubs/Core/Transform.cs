@@ -31,7 +31,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentTr == null ? ls : Vector3.Scale(parentTr.lossyScale, ls); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		// point in this transform's space -> world
@@ -50,15 +49,12 @@ namespace UnityEngine
 		{
 			get { Matrix4x4 m = Matrix4x4.TRS(LocalPos, lr, ls); return parentTr == null ? m : parentTr.localToWorldMatrix * m; }
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
+			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d);
 		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 
 		// --- hierarchy ---
 		public Transform parent { get { return parentTr; } }

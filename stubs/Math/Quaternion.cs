@@ -112,16 +112,15 @@ namespace UnityEngine
 			return q.w < 0f ? Normalize(new Quaternion(-q.x, -q.y, -q.z, -q.w)) : Normalize(q);
 		}
 
-		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+		public static Quaternion LookRotation(Vector3 forward)
 		{
 			Vector3 f = forward.normalized;
 			if (f.sqrMagnitude < 0.5f) return identity;
-			Vector3 r = Vector3.Cross(up, f);
+			Vector3 r = Vector3.Cross(Vector3.up, f);
 			if (r.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, f);
 			r = r.normalized;
 			return FromAxes(r, Vector3.Cross(f, r), f);
 		}
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
 		{

@@ -51,7 +51,6 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
 		internal override bool GetShape(out Physics.Shape s)
@@ -59,7 +58,7 @@ namespace UnityEngine
 			Quaternion q; Vector3 sc;
 			s = new Physics.Shape();
 			s.sphere = true;
-			s.c = World(center, out q, out sc);
+			s.c = World(Vector3.zero, out q, out sc);
 			s.ax = Vector3.right; s.ay = Vector3.up; s.az = Vector3.forward;
 			s.r = radius * Mathf.Max(Mathf.Abs(sc.x), Mathf.Max(Mathf.Abs(sc.y), Mathf.Abs(sc.z)));
 			s.h = Vector3.one * s.r;

@@ -18,7 +18,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		internal static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-		const int DefaultRaycastLayers = -5;   // every layer but Ignore Raycast
 
 		static Physics() { Host.physicsStep = Step; }
 
@@ -101,23 +100,23 @@ namespace UnityEngine
 		}
 
 		// --- rays ---
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance);
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
 			bool any = false;
-			foreach (RaycastHit h in Cast(origin, direction.normalized, maxDistance, layerMask))
+			foreach (RaycastHit h in Cast(origin, direction.normalized, maxDistance))
 				if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
 			return any;
 		}
 		// every hit along the ray, up to the buffer's length, in no set order
-		public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance)
 		{
 			int n = 0;
-			foreach (RaycastHit h in Cast(ray.origin, ray.direction, maxDistance, layerMask))
+			foreach (RaycastHit h in Cast(ray.origin, ray.direction, maxDistance))
 			{
 				if (n >= results.Length) break;
 				results[n++] = h;
@@ -125,13 +124,13 @@ namespace UnityEngine
 			return n;
 		}
 
-		static IEnumerable<RaycastHit> Cast(Vector3 o, Vector3 d, float maxDistance, int layerMask)
+		static IEnumerable<RaycastHit> Cast(Vector3 o, Vector3 d, float maxDistance)
 		{
 			Refresh();
 			foreach (Collider c in colliders)
 			{
 				Shape s; float t; Vector3 n;
-				if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.GetShape(out s)) continue;
+				if (!c.Live || !c.GetShape(out s)) continue;
 				if (!s.Hit(o, d, out t, out n) || t > maxDistance) continue;
 				RaycastHit h = new RaycastHit();
 				h.m_Collider = c; h.point = o + d * t; h.normal = n; h.distance = t;
@@ -219,9 +218,9 @@ namespace UnityEngine
 		{
 			if (!self) return;
 			GameObject g = self.gameObject;
-			Host.SendMessage(g, method, arg, true);   // physics messages reach disabled scripts too
+			Host.SendMessage(g, method, arg);   // physics messages reach disabled scripts too
 			Rigidbody r = self.attachedRigidbody;
-			if (r != null && r.gameObject != g) Host.SendMessage(r.gameObject, method, arg, true);
+			if (r != null && r.gameObject != g) Host.SendMessage(r.gameObject, method, arg);
 		}
 
 		// whether a and b overlap; one contact point and the normal pointing from b towards a

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public bool isPlaying { get { return playing && isActiveAndEnabled; } }
 		public void Play() { playing = true; }
 		public void Play(ulong delay) { playing = true; }
-		public void Stop() { playing = false; }
 		void OnDisable() { playing = false; }
 	}
 

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.GUI, GUILayout, Gizmos and Cursor (Unity engine): nothing is drawn, buttons are never pressed, state is kept.
 namespace UnityEngine
 {
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+	public enum CursorLockMode { None = 0, Locked = 1 }
 
 	public static class Cursor
 	{

@@ -3,7 +3,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
 	public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
 	public enum BlendWeights { OneBone = 1, TwoBones = 2, FourBones = 4 }
 

@@ -2,9 +2,9 @@
 namespace UnityEngine.Rendering
 {
 	public enum CameraEvent { AfterEverything = 21 }
-	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-	public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
-	public enum DefaultReflectionMode { Skybox = 0, Custom = 1 }
+	public enum ShadowCastingMode { Off = 0, On = 1, ShadowsOnly = 3 }
+	public enum AmbientMode { Skybox = 0 }
+	public enum DefaultReflectionMode { Skybox = 0 }
 
 	// the ambient light probe: a plain value that is only copied around
 	public struct SphericalHarmonicsL2 { }

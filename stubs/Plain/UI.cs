@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Canvas and UnityEngine.UI Graphic/Image/RawImage/Text (Unity UI): what they show is kept, nothing is drawn.
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1 }
 
 	public class Canvas : Behaviour
 	{
