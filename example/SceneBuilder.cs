@@ -131,6 +131,9 @@ public partial class SceneBuilder
 	{
 		SpawnPoint("Only_Player1", SpawnPos.Type.Only_Player1, player1Pos);
 		SpawnPoint("Player_Any", SpawnPos.Type.Player_Any, new Vector3(-10, 0, 20));
+		// One point for each further split-screen player, so that none stand on another.
+		SpawnPoint("Player_Any2", SpawnPos.Type.Player_Any, new Vector3(-10, 0, 14));
+		SpawnPoint("Player_Any3", SpawnPos.Type.Player_Any, new Vector3(-10, 0, 26));
 		SpawnPoint("Hospital", SpawnPos.Type.Hospital, new Vector3(0, 0, -30));
 	}
 

@@ -14,6 +14,9 @@ public partial class SceneBuilder
 	void DrivingPart()
 	{
 		CarParts(carPrefab);
+		// Cars placed before this part (SceneDamage's DamageCar) get them too.
+		foreach (GameObject car in roots.FindAll(r => r.GetComponent<CarControl>()))
+			CarParts(car);
 		Asphalt(named["Ground"]);
 		PlacedCar("LockedCar", lockedCarPos).isLocked = true;
 		PlacedCar("Car", carPos);

@@ -8,7 +8,8 @@ using UnityStandardAssets.ImageEffects;
 /// "Night", each with its own light and camera look; two street lamps by player 1's spawn whose
 /// night lights (DayNight) shine at night; a reflection probe; far scenery ("FarHouses", 300 m
 /// north of the spawn) shown within the view distance; the car palette (CarColorGenerator). Every
-/// car gets its own paint and tyre material copies (CarMaterial) and a shadow LOD (CarShadowLod).
+/// car gets its own paint and tyre material copies (CarMaterial) and a shadow LOD (CarShadowLod),
+/// each person its own clothes material (CarMaterial too).
 /// The tools: the texture overview (TexSizes) and the screen lines (LinesOnScreen).
 /// </summary>
 public partial class SceneBuilder
@@ -34,6 +35,13 @@ public partial class SceneBuilder
 		Material tyre = new Material(Shader.Find("Standard")) { name = "CarWheel" };
 		foreach (CarControl car in Resources.FindObjectsOfTypeAll<CarControl>())
 			CarLooks(car.gameObject, tyre);
+		Material clothes = new Material(Shader.Find("Standard")) { name = "Clothes" };
+		foreach (PlayerControl person in Resources.FindObjectsOfTypeAll<PlayerControl>())
+		{
+			// a person's clothes take the palette as a car's paint does (its RandomView)
+			Child(person.gameObject, "Clothes", Vector3.up).AddComponent<MeshRenderer>().sharedMaterial = clothes;
+			person.gameObject.AddComponent<CarMaterial>().body.mat = clothes;
+		}
 
 		Root("TexSizes", Vector3.zero).AddComponent<TexSizes>();
 		Root("LinesOnScreen", Vector3.zero).AddComponent<LinesOnScreen>();

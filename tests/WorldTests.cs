@@ -29,7 +29,7 @@ public class WorldTests
 		Assert.All(DayNight.instances, d => Assert.False(d.GetComponent<Light>().enabled));
 	}
 
-	/// <summary>Job 19: traffic cars come with a colour from the palette and their own paint and tyre materials.</summary>
+	/// <summary>Job 19: traffic cars and people come with a colour from the palette, cars with their own paint and tyre materials.</summary>
 	[Fact]
 	public void SpawnedCarGetsAPaletteColourAndItsOwnMaterials()
 	{
@@ -46,6 +46,8 @@ public class WorldTests
 			Assert.All(car.GetComponentsInChildren<CarWheel>(), w => Assert.Same(car.wheel.usedMatreial, w.transform.Find("Tyre").GetComponent<Renderer>().sharedMaterial));
 		}
 		Assert.Equal(cars.Length * 2, cars.SelectMany(c => new[] { c.body.usedMatreial, c.wheel.usedMatreial }).Distinct().Count());
+		CarMaterial person = SceneBuilder.Player(0).current.GetComponent<CarMaterial>();   // people too
+		Assert.True(palette.Any(p => Near(p.color, person.body.color)), "person's colour " + person.body.color);
 	}
 
 	/// <summary>The traffic cars on the route west of player 1, who stands by it.</summary>
