@@ -14,14 +14,7 @@ public class MenuColorPicker : MonoBehaviour
 
 	internal static bool IsUnderMouse()
 	{
-		for (int i = 0; i < shown.Count; i++)
-		{
-			if (nHelp.isMouseIntersect(shown[i].GetComponent<RectTransform>(), Input.mousePosition))
-			{
-				return true;
-			}
-		}
-		return false;
+		return MenuSliderPanel.IsUnderMouse(shown);
 	}
 
 	void OnEnable()

@@ -33,9 +33,15 @@ public class MenuSliderPanel : MonoBehaviour
 
 	internal static bool IsUnderMouse()
 	{
-		for (int i = 0; i < shown.Count; i++)
+		return IsUnderMouse(shown);
+	}
+
+	/// <summary>Whether the mouse is over any of the shown widgets (the colour picker asks it too).</summary>
+	internal static bool IsUnderMouse<T>(List<T> shownList) where T : Component
+	{
+		for (int i = 0; i < shownList.Count; i++)
 		{
-			if (nHelp.isMouseIntersect(shown[i].GetComponent<RectTransform>(), Input.mousePosition))
+			if (nHelp.isMouseIntersect(shownList[i].GetComponent<RectTransform>(), Input.mousePosition))
 			{
 				return true;
 			}
