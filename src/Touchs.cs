@@ -206,7 +206,7 @@ public class Touchs : MonoBehaviour
 
     class CamRot
     {
-        internal int fingerId;
+        internal int fingerId = -1;
         internal Vector2 lastPos;
         internal Vector2 velocity;
     }
