@@ -1,12 +1,13 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
 static partial class Program
 {
 	/// <summary>
-	/// "drive [PLAYER]": the player's car (or the person's), its engine and lights, and the camera:
-	/// slot, field of view and where it is seen from.
+	/// "drive [PLAYER]": the player's car (on foot, the nearest car), its engine, lights and door,
+	/// and the camera: slot, field of view and where it is seen from.
 	/// </summary>
 	static void Drive(string[] a)
 	{
@@ -15,7 +16,7 @@ static partial class Program
 		if (!c)
 			throw new ArgumentException("the player controls nothing");
 		System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
-		CarControl car = c.ToCar();
+		CarControl car = c.ToCar() ?? UnityEngine.Object.FindObjectsOfType<CarControl>().OrderBy(n => (n.transform.position - c.transform.position).sqrMagnitude).FirstOrDefault();
 		if (car)
 		{
 			CarPh ph = car.ph_car;

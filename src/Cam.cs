@@ -649,6 +649,9 @@ public class Cam : MonoBehaviour
         {
             type = Type.Cam_FirstPerson,
         });
+        // A view kept in first person steps on from the first-person slot.
+        if (FirstPerson.enabled)
+            setSlot(slots.Count - 1);
 
         if (cur_slot == null)
             setSlot(0);

@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A car door, turned on its hinge (its local up axis). StartOpen(true) swings it open;
-/// StartOpen(false) shuts it, once it is fully open if it is still opening, so a person getting
-/// in or out opens it and shuts it behind them.
+/// A car door, turned on its hinge (its local up axis). StartOpen swings it open and shuts it
+/// behind a person getting in (true) or out (false).
 /// </summary>
 public class CarDoor : MonoBehaviour
 {
@@ -20,11 +19,10 @@ public class CarDoor : MonoBehaviour
         shutRot = transform.localRotation;
     }
 
-    internal void StartOpen(bool open)
+    internal void StartOpen(bool isEnter)
     {
-        shutWhenOpen = !open && toAngle == openAngle && angle != openAngle;
-        if (!shutWhenOpen)
-            toAngle = open ? openAngle : 0;
+        toAngle = openAngle;
+        shutWhenOpen = true;
     }
 
     void Update()

@@ -197,8 +197,8 @@ public class InputControl : MonoBehaviour
     }
 
     /// <summary>
-    /// 0..1: the AI's value, or the largest of the bound key, the joystick, the touch button and
-    /// (for Human_Up) the touch stick.
+    /// 0..1: the AI's value, or the largest of the bound key, the joystick and the touch button;
+    /// Human_Up adds the touch stick's -1..1 (pulled back walks backwards).
     /// </summary>
     internal float GetVal(But but)
     {
@@ -219,7 +219,7 @@ public class InputControl : MonoBehaviour
         {
             v = Mathf.Max(v, touchs.GetPressedValue(but));
             if (but == But.Human_Up)
-                v = Mathf.Max(v, touchs.dPadValue.y);
+                v = Mathf.Clamp(v + touchs.dPadValue.y, -1, 1);
         }
         return v;
     }
@@ -256,8 +256,9 @@ public class InputControl : MonoBehaviour
         if (!cam || !cam.canRoateByMouse || WeaponeSelect.isStartSelect || MenuEsc.me)
             return;
         float inv = SettingsValues.Touches.InvMouseY.isInvert ? -1 : 1;
+        // Mouse Y is positive upward; the camera takes a positive pitch as looking down.
         if (isInputKeyBoard)
-            cam.turn(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y") * inv, false);
+            cam.turn(Input.GetAxis("Mouse X"), -Input.GetAxis("Mouse Y") * inv, false);
         if (isJoyInput)
             cam.turn(JoyStick.GetValue(JoyStick.But.R_Stick_X_p, inputFromJoy) - JoyStick.GetValue(JoyStick.But.R_Stick_X_m, inputFromJoy),
                 (JoyStick.GetValue(JoyStick.But.R_Stick_Y_p, inputFromJoy) - JoyStick.GetValue(JoyStick.But.R_Stick_Y_m, inputFromJoy)) * inv, true);

@@ -84,14 +84,18 @@ public class PlayerControl : Control
         {
             if (input.unityCam)
                 cur_cam_dir = input.unityCam.transform.rotation;
-            float side = input.touchs ? input.touchs.dPadValue.x : 0;
+            // The stick's x comes negated (TouchDpad): right is its negative.
+            float side = input.touchs ? -input.touchs.dPadValue.x : 0;
             Vector3 local = Vector3.ClampMagnitude(new Vector3(side, 0, input.GetVal(InputControl.But.Human_Up)), 1);
             Quaternion look = isMoveTo ? MoveToDir() : Yaw(cur_cam_dir);
             move = look * local * (input.isPressed(InputControl.But.Human_Run) ? runSpeed : walkSpeed);
         }
-        body.velocity = new Vector3(move.x, body.velocity.y, move.z);
+        // In the air (a jump, a throw out of a car) it keeps its push until it lands.
+        if (isGrounded)
+            body.velocity = new Vector3(move.x, body.velocity.y, move.z);
         body.angularVelocity = Vector3.zero;
-        if (move.sqrMagnitude > 0.01f)
+        // The first-person view is fixed to the head, so the body turning to it would turn it further.
+        if (move.sqrMagnitude > 0.01f && !(input.cam && input.cam.GetComponent<CamFirstPerson>().enabled))
             transform.rotation = Quaternion.Slerp(Yaw(transform.rotation), Quaternion.LookRotation(move), 0.2f);
     }
 
@@ -144,6 +148,8 @@ public class PlayerControl : Control
             EnterToVehice();
         else if (but == InputControl.But.Human_Jump)
             Jump();
+        else if (but == InputControl.But.Camera && input && input.cam)
+            input.cam.NextSlot();
     }
 
     internal override void InitCameras(Cam gameCam)
@@ -199,10 +205,7 @@ public class PlayerControl : Control
         // Gets in through the door, which shuts behind it.
         CarDoor door = car.GetComponentInChildren<CarDoor>();
         if (door)
-        {
             door.StartOpen(true);
-            door.StartOpen(false);
-        }
     }
 
     /// <summary>
@@ -214,6 +217,8 @@ public class PlayerControl : Control
         CarControl leftCar = parent_control ? parent_control.ToCar() : null;
         base.SetParentControl(_parent);
         bool seated = parent_control != null;
+        // Off the ground until its ray finds it again.
+        isGrounded = false;
         // A car left by its AI driver (traffic back to the pool) keeps neither its input nor its
         // pedals, so it stands when it is parked again without one.
         if (leftCar && !seated && leftCar.input && !leftCar.input.isUser())

@@ -52,6 +52,7 @@ public class DrivingTests
 		Input.SetKey(KeyCode.LeftShift, false);
 		Vector3 p = person.transform.position;
 		Assert.True(Mathf.Abs(p.x - 10) < 0.1f && p.z > 29 && Mathf.Abs(p.y) < 0.05f, "person at " + p);
+		Host.Frames(5);   // stops, so the jump lands where it began
 		Tap(KeyCode.Space);
 		Host.Frames(5);
 		Assert.True(person.transform.position.y > 0.2f, "no jump");
@@ -68,6 +69,8 @@ public class DrivingTests
 		Assert.True(Quaternion.Angle(door.localRotation, Quaternion.identity) < 1, "door left open");
 
 		Tap(KeyCode.F);
+		Host.Frames(8);
+		Assert.True(Quaternion.Angle(door.localRotation, Quaternion.identity) > 30, "door shut while getting out");
 		Assert.Same(person, input.current);
 		Assert.Null(person.parent_control);
 		Assert.Empty(car.child_controls);
@@ -143,6 +146,16 @@ public class DrivingTests
 		NextCam();
 		Assert.True(first.enabled);
 		Assert.True((view.position - car.child_controls[0].GetComponent<PlayerHead>().headTr.position).magnitude < 0.2f);
+		Tap(KeyCode.F);   // out in first person: the person walks where it looks and C steps on
+		Input.SetAxis("Mouse X", 5);
+		Input.SetAxis("Mouse Y", 2);
+		Host.Frames(10);
+		Input.SetAxis("Mouse X", 0);
+		Input.SetAxis("Mouse Y", 0);
+		Vector3 look = view.forward;
+		Assert.True(look.y > 0.1f, "mouse up did not look up: " + look);
+		Hold(KeyCode.W, 60);
+		Assert.True(Vector3.Dot(look, view.forward) > 0.99f, "view turned from " + look + " to " + view.forward);
 		NextCam();
 		Assert.False(first.enabled);
 		Assert.Null(FlyCamera.me);

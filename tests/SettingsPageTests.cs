@@ -136,6 +136,14 @@ public class SettingsPageTests
 		touchs = FirstTouch();
 		item = Item(touchs, "Car_Gaz");
 		Assert.Equal(new object[] { moved, 2f }, new object[] { item.pos, item.size });
+		Transform person = SceneBuilder.Player(0).current.transform;
+		Vector3 start = person.position;
+		Vector2 stick = Centre(Item(touchs, "dPad"));
+		Finger(5, stick, TouchPhase.Began);
+		Input.SetTouches(new Touch { fingerId = 5, position = stick + new Vector2(100, -150), tapCount = 1, phase = TouchPhase.Stationary });   // the stick right and back
+		Host.Frames(20);
+		Assert.True(person.position.x > start.x + 0.15f && person.position.z < start.z - 0.3f, "walked from " + start + " to " + person.position);
+		Finger(5, stick, TouchPhase.Ended);
 		touchs.StartEdit();
 		touchs.GetComponentInChildren<TouchsEdit>().ToDef();
 		Assert.Equal(new object[] { new Vector2(0.93f, 0.8f), 0.55f }, new object[] { item.pos, item.size });

@@ -99,6 +99,11 @@ public class WeaponsTests
 		Tap(KeyCode.Escape);
 		Assert.False(MenuEsc.me);
 		Assert.False(Cursor.visible);
+
+		Money.Add(200, "test");
+		PickOnWheel("Car_Catapulta");   // thrown out ahead, flying on forward until it lands
+		Host.Frames(30);
+		Assert.True(SceneBuilder.Player(0).current.transform.position.z > scene.Find("Car").transform.position.z + 4.5f);
 	}
 
 	/// <summary>A rocket flies straight without a target and turns onto the car in to_fire.</summary>
