@@ -21,11 +21,12 @@ static partial class Program
 		int money = Money.Count;
 		Input.SetKey(select, true);
 		Frames(1);
-		if (!WeaponeSelect.isStartSelect || !item.gameObject.activeSelf)
+		bool opened = WeaponeSelect.isStartSelect;
+		if (!opened || !item.gameObject.activeSelf)
 		{
 			Input.SetKey(select, false);
 			Frames(1);
-			throw new ArgumentException(!WeaponeSelect.isStartSelect ? "the wheel did not open" : a[0] + " is not on the wheel of " + input.current.name);
+			throw new ArgumentException(!opened ? "the wheel did not open" : a[0] + " is not on the wheel of " + input.current.name);
 		}
 		Vector2 dir = item.rect.anchoredPosition.normalized;
 		Input.SetAxis("Mouse X", dir.x * 3);

@@ -214,6 +214,19 @@ public class Bonus : MonoBehaviour
     }
 
     /// <summary>
+    /// A new race: shown again but shut, as at the start, until its fire zone opens.
+    /// </summary>
+    internal void ShutForNewRace()
+    {
+        gameObject.SetActive(true);
+        wasOpened = false;
+        distToStart = -1f;
+        start_hide_time = start_show_time = 0f;
+        useCollider.enabled = false;
+        SetAlpha(0f);
+    }
+
+    /// <summary>
     /// Uses only the first weapon of this type; false if none or it refuses.
     /// </summary>
     bool PlusOne(Control c)

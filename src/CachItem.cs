@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -5,8 +6,14 @@ using UnityEngine;
 /// </summary>
 public class CachItem : MonoBehaviour
 {
+    /// <summary>
+    /// The items waiting in the pool; a new race shows them again.
+    /// </summary>
+    static internal List<CachItem> cach = new List<CachItem>();
+
     internal void ReturnToCach()
     {
         gameObject.SetActive(false);
+        cach.AddIfNotExits(this);
     }
 }

@@ -626,6 +626,9 @@ public class Cam : MonoBehaviour
         for (int i = 0; i < arr.Length; i++)
         {
             Camera c = arr[i];
+            // Only the slot cameras, named after a Type (the garage's paint camera is none).
+            if (c.name.ToEnum(Type.Count) == Type.Count)
+                continue;
             c.enabled = false;
             Slot s = new Slot();
             // Local offsets are pre-scaled by the parent's scale, since slots are applied without

@@ -26,6 +26,22 @@ public class Race : MonoBehaviour
 		isFinalLap = false;
 		complite_player = complite_player_CurLap = 0;
 		RaceFireZone.isOpened = false;
+		// its pickups start shut again and its bonus boxes lie again
+		foreach (Bonus bonus in Bonus.bonuses)
+		{
+			if (bonus)
+			{
+				bonus.ShutForNewRace();
+			}
+		}
+		foreach (CachItem item in CachItem.cach)
+		{
+			if (item)
+			{
+				item.gameObject.SetActive(true);
+			}
+		}
+		CachItem.cach.Clear();
 		trassa_select.Init();
 		racers.Clear();
 		aiRacers.Clear();

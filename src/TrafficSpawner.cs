@@ -20,6 +20,8 @@ class TrafficSpawner : OnReleaseGameCheck {
 	public float MinDist = 15;
 	float spawnTime = 1000;
 	List<AI_Trassa> trasses = new List<AI_Trassa>();
+	// The items GetOrCreate gave out: only they are counted.
+	List<TrafficItem> given = new List<TrafficItem>();
 
 
 	internal static TrafficSpawner GetByType(ControlArray.Type ByType)
@@ -184,13 +186,16 @@ class TrafficSpawner : OnReleaseGameCheck {
 	{
 		var ret = ControlArray.byType(type).GetOrCreate();
 		UpSpawnTime();
-		// count rises only when the pool returned an item; minusOne lowers it on Disable.
+		// count rises only when the pool returned an item; minusOne lowers it when that one is
+		// disabled (not for items others took from the pool).
 		if(ret)count++;
+		if(ret)given.Add(ret);
 		return ret;
 	}
 
 	internal void minusOne(TrafficItem c)
 	{
+		if(!given.Remove(c))return;
 		count--;
 	}
 

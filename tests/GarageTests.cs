@@ -75,6 +75,7 @@ public class GarageTests
 		CarControl again = MakeCar("Car", Vector3.zero);
 		Assert.Equal(red, again.GetComponent<CarMaterial>().body.color);
 		Assert.Equal("Star", again.GetComponent<CarPaintItems>().items.Single().sprite.name);
+		SceneBuilder.Player(0).SetCurrent(again);   // the camera takes its slots, not its paint camera
 	}
 
 	/// <summary>Job 13: walking to a showroom spot shows its locked car and price; buying unlocks it for good.</summary>

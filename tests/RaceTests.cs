@@ -56,7 +56,8 @@ public class RaceTests
 
 	/// <summary>
 	/// Job 7: the key bonus wakes once the fire zone opens, heals the car that drives into it, goes
-	/// and comes back 3 s later (then the 0.8 s fade-in).
+	/// and comes back 3 s later (then the 0.8 s fade-in); the next race starts with it shut and a
+	/// taken bonus box back.
 	/// </summary>
 	[Fact]
 	public void BonusHealsAndComesBack()
@@ -83,6 +84,16 @@ public class RaceTests
 		Assert.False(key.enabled);
 		Host.Frames(150);
 		Assert.True(key.enabled, "the bonus did not come back");
+
+		GameObject box = scene.Find("BonusBox");
+		car.Align(box.transform.position + Vector3.down, car.transform.rotation);
+		Host.Frames(2);
+		Assert.False(box.activeSelf);
+		GameObject race = TimeRaces.GetByName("Race1").gameObject;
+		race.SetActive(false);
+		race.SetActive(true);   // the next race starts with its pickups shut and its boxes back
+		Assert.False(key.enabled);
+		Assert.True(box.activeSelf);
 	}
 
 	/// <summary>GetDistByPos: the distance from the start of the nearest centre-line point; the loop's end is the next lap's 0.</summary>

@@ -123,7 +123,7 @@ public class TrafficTests
 	/// <summary>
 	/// A roadside Spawn parks, when the camera is 50 to 70 m away, a car whose CostK is in its
 	/// range, taken from the pool first: without a driver, it stands. With no car in range
-	/// nothing is parked.
+	/// nothing is parked. Back in the pool it leaves the traffic spawner's count alone.
 	/// </summary>
 	[Fact]
 	public void SpawnParksOnlyACarWhoseCostFitsItsRange()
@@ -160,5 +160,10 @@ public class TrafficTests
 		spawn.state = Spawn.State.WillCreate;
 		Host.Frames(200);
 		Assert.Equal(Spawn.State.WillCreate, spawn.state);
+
+		PutPlayer(new Vector3(0, 0, 400), 0);   // left far behind, the parked car goes back: the spawner never counted it
+		Host.Frames(120);
+		Assert.False(car.gameObject.activeSelf);
+		Assert.Equal(0, TrafficSpawner.GetByType(ControlArray.Type.Car).count);
 	}
 }
