@@ -22,6 +22,13 @@ public class CamFirstPerson : MonoBehaviour
 
     }
 
+    // Leaving first person puts the camera back on its rig, where the other slots expect it.
+    void OnDisable()
+    {
+        if (input && input.unityCam)
+            input.unityCam.transform.ResetLocal();
+    }
+
     void LateUpdate()
     {
         if (!CheckCur(lastControl))

@@ -158,6 +158,7 @@ public class DrivingTests
 		Assert.True(Vector3.Dot(look, view.forward) > 0.99f, "view turned from " + look + " to " + view.forward);
 		NextCam();
 		Assert.False(first.enabled);
+		Assert.True(Quaternion.Angle(view.localRotation, Quaternion.identity) < 0.1f && view.localPosition == Vector3.zero, "first person's look kept: " + view.localRotation.eulerAngles);
 		Assert.Null(FlyCamera.me);
 	}
 
