@@ -35,8 +35,10 @@ static partial class Program
 		bool first = cam.GetComponent<CamFirstPerson>().enabled;
 		Transform view = input.unityCam.transform;
 		Vector3 rel = c.transform.InverseTransformPoint(view.position);
-		Console.WriteLine(string.Format(inv, "camera: slot {0} fov {1:0.0} at ({2:0.00}, {3:0.00}, {4:0.00}) from {5}, looking along ({6:0.00}, {7:0.00}, {8:0.00}); free camera {9}",
+		Control person = c is PlayerControl ? c : c.child_controls.FirstOrDefault();
+		Renderer head = person ? person.GetComponent<PlayerHead>().headTr.GetComponentInChildren<Renderer>(true) : null;
+		Console.WriteLine(string.Format(inv, "camera: slot {0} fov {1:0.0} at ({2:0.00}, {3:0.00}, {4:0.00}) from {5}, looking along ({6:0.00}, {7:0.00}, {8:0.00}); free camera {9}; head {10}",
 			first ? "Cam_FirstPerson" : type, input.unityCam.fieldOfView, rel.x, rel.y, rel.z, c.name, view.forward.x, view.forward.y, view.forward.z,
-			FlyCamera.me ? "on" : "off"));
+			FlyCamera.me ? "on" : "off", head ? (head.enabled ? "shown" : "hidden") : "-"));
 	}
 }

@@ -35,7 +35,7 @@ static partial class Program
 		{ "looks", new Command("[shadows]", "print each car's paint, materials, shadows and engine sound; shadows switches each car's shadow LOD", Looks) },
 		{ "tools", new Command("textures|curve|gizmo|lines|roll [CAR]", "texture overview, curve printer, gizmo cube, screen lines (TestRotateLocal), Space roll of a car (Test_RollingForCar; player 1's control by default)", Tools) },
 		{ "state", new Command("", "print each player's state", a => State()) },
-		{ "drive", new Command("[PLAYER]", "print the player's car (on foot the nearest: engine, lights, door) and camera (slot, fov, pose)", Drive) },
+		{ "drive", new Command("[PLAYER]", "print the player's car (on foot the nearest: engine, lights, door) and camera (slot, fov, pose, the head shown or hidden)", Drive) },
 		{ "race", new Command("start NAME | stop", "start a time race by name (as the race menu would) or stop the one under way", RaceCmd) },
 		{ "damage", new Command("rocket|mine|bron|fix|show", "hit player 1's car (or the parked DamageCar) as a rocket or mine does, show its shield, fix it or show it", Damage) },
 		{ "players", new Command("[N]", "set the split-screen player count (1..4; player 1 keyboard, the others joysticks 1..3, connect them first), as the game's menu would; print each player's view and input", Players) },

@@ -22,11 +22,14 @@ public class CamFirstPerson : MonoBehaviour
 
     }
 
-    // Leaving first person puts the camera back on its rig, where the other slots expect it.
+    // Leaving first person puts the camera back on its rig, where the other slots expect it, and
+    // shows the head it hid.
     void OnDisable()
     {
         if (input && input.unityCam)
             input.unityCam.transform.ResetLocal();
+        if (head)
+            head.SetVisibleHead(true);
     }
 
     void LateUpdate()

@@ -159,6 +159,7 @@ public class DrivingTests
 		NextCam();
 		Assert.False(first.enabled);
 		Assert.True(Quaternion.Angle(view.localRotation, Quaternion.identity) < 0.1f && view.localPosition == Vector3.zero, "first person's look kept: " + view.localRotation.eulerAngles);
+		Assert.True(input.current.GetComponent<PlayerHead>().headTr.GetComponentInChildren<Renderer>(true).enabled, "head left hidden");
 		Assert.Null(FlyCamera.me);
 	}
 
