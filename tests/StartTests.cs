@@ -16,6 +16,17 @@ public class StartTests
 		return Path.Combine(dir, Guid.NewGuid().ToString("N") + ".prefs");
 	}
 
+	/// <summary>The exceptions the engine logged while run ran (a script's exception is logged and the loop goes on, as in Unity).</summary>
+	internal static string LoggedExceptions(Action run)
+	{
+		TextWriter was = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try { run(); }
+		finally { Console.SetError(was); }
+		return string.Join("\n", Array.FindAll(log.ToString().Split('\n'), l => l.StartsWith("Exception:")));
+	}
+
 	/// <summary>Job 1: player 1 gets a person at Only_Player1, on the ground, and its camera looks at it.</summary>
 	[Fact]
 	public void StartSpawnsPlayer1AtItsPointWithTheCameraOnIt()
