@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// One light of a car, kept in its CarLights. A light behind the car's centre is a back light: it
-/// shines while braking or blinking; a front light is switched by SetEnable. What shines is its
-/// Light and its lamp mesh, whichever it has.
+/// shines while braking or blinking; a front light is switched by SetEnable, or SetEnableLow for
+/// the low beam (half the reach). What shines is its Light and its lamp mesh, whichever it has.
 /// </summary>
 public class CarLight : MonoBehaviour
 {
@@ -12,12 +12,15 @@ public class CarLight : MonoBehaviour
     CarLights carLights;
     Light useLight;
     Renderer lamp;
+    float baseRange;
 
     void Awake()
     {
         carLights = GetComponentInParent<CarLights>();
         useLight = GetComponent<Light>();
         lamp = GetComponent<Renderer>();
+        if (useLight)
+            baseRange = useLight.range;
         IsBack = nHelp.worldPositionToLocal(carLights.transform, transform.position).z < 0;
         carLights.lights.Add(this);
     }
@@ -25,9 +28,19 @@ public class CarLight : MonoBehaviour
     internal void SetEnable(bool enable)
     {
         if (useLight)
+        {
             useLight.enabled = enable;
+            useLight.range = baseRange;
+        }
         if (lamp)
             lamp.enabled = enable;
+    }
+
+    internal void SetEnableLow(bool enable)
+    {
+        SetEnable(enable);
+        if (useLight)
+            useLight.range = baseRange / 2;
     }
 
     internal void SetEnableBack(bool isBreak, bool isBlink)

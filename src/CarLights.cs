@@ -89,7 +89,7 @@ public class CarLights : MonoBehaviour {
 		for (int n = 0; n < lights.Count; ++n) {
 			CarLight light = lights[n];
 			if (!light.IsBack) {
-				light.SetEnable(is_enable);
+				light.SetEnableLow(is_enable);
 			}
 		}
 	}

@@ -26,7 +26,7 @@ public class CarPh : MonoBehaviour
 
         public void PlayerExit()
         {
-            v_add_fake_speed_z = v_up = v_break = 0;
+            v_add_fake_speed_z = v_up = v_left = v_break = 0;
             // Handbrake is left fully on when the player leaves, so an empty car holds still.
             v_hadbreak = 1;
             v_azot_mul = 1;
@@ -94,7 +94,9 @@ public class CarPh : MonoBehaviour
 
         if (paramCar == null)
         {
-            paramCar = GetComponent<ParamCar>() ?? gameObject.AddComponent<ParamCar>();
+            paramCar = GetComponent<ParamCar>();
+            if (paramCar == null)
+                paramCar = gameObject.AddComponent<ParamCar>();
         }
         paramCar.Init(this);
 

@@ -101,7 +101,9 @@ public class CarPhWheel : MonoBehaviour
     {
         if (wheelParams == null)
         {
-            wheelParams = setCar.GetComponent<ParamWheel>() ?? gameObject.AddComponent<ParamWheel>();
+            wheelParams = setCar.GetComponent<ParamWheel>();
+            if (wheelParams == null)
+                wheelParams = gameObject.AddComponent<ParamWheel>();
         }
 
         car_ph = setCar;
@@ -296,8 +298,9 @@ public class CarPhWheel : MonoBehaviour
 
     private void UpdateSuspension()
     {
-        m_SuspensionForce = 0;
-        if (contactInfo.isInContact())
+        if (!contactInfo.isInContact())
+            m_SuspensionForce = 0;
+        else
         {
             float force = 0;
             // Ratio goes 1 at full compression to 0 at full extension, and below 0 when

@@ -22,7 +22,9 @@ public class CarWheel:MonoBehaviour
 
 	void Awake()
 	{
-		ph_wheel = GetComponent<CarPhWheel>() ?? gameObject.AddComponent<CarPhWheel>();
+		ph_wheel = GetComponent<CarPhWheel>();
+		if (ph_wheel == null)
+			ph_wheel = gameObject.AddComponent<CarPhWheel>();
 		ph_wheel.is_leading = is_leading;
 	}
 	internal void Init(CarControl setCar)
@@ -252,6 +254,7 @@ public class CarWheel:MonoBehaviour
 		internal void DestorySelf()
 		{
 			GameObject.Destroy(go);
+			GameObject.Destroy(mesh);
 			wheel = null;
 			mesh = null;
 			fromMat = null;
@@ -438,6 +441,7 @@ public class CarWheel:MonoBehaviour
 				last_dir = wheel.transform.rotation * Vector3.forward;
 			}
 
+			segment_count++;
 			curIndex += 4;
 			if (curIndex > vertexArr.Length - 5)
 			{
@@ -513,11 +517,10 @@ public class CarWheel:MonoBehaviour
 				copyParticlesAndSound = GameObject.Instantiate(phMatData.wheel.ParticlesAndSound);
 				copyParticlesAndSound.transform.SetParentResetLocal( wheel.transform);
 				particleSystem = copyParticlesAndSound.GetComponent<ParticleSystem>();
-				// This runs before the null check, so the prefab must carry a ParticleSystem. The
-				// AudioSource below is also required.
-				particleSystem.enableEmission = false;
+				// The ParticleSystem may be missing; the AudioSource below is required.
 				if (particleSystem != null)
 				{
+					particleSystem.enableEmission = false;
 					startColor = particleSystem.startColor;
 					baseAlpha = startColor.a;
 				}

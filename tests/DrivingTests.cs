@@ -109,6 +109,44 @@ public class DrivingTests
 		Hold(KeyCode.Space, 60);
 		Assert.True(car.body.velocity.magnitude < 0.3f, "rolls on the handbrake: " + car.body.velocity);
 		Assert.True(Vector3.Dot(heading, car.transform.forward) > 0.7f);
+
+		// The blink flips the front lights between full and low beam.
+		Light front = System.Array.Find(car.GetComponentsInChildren<CarLight>(), l => !l.IsBack).GetComponent<Light>();
+		car.GetComponent<CarLights>().use_blink = true;
+		Host.Frames(2);
+		float full = front.range;
+		Host.Frames(15);
+		Assert.True(front.enabled && front.range < full, "no low beam: " + front.range + " of " + full);
+	}
+
+	/// <summary>A car dropped a metre lands on its springs, whose force may rise by 0.35 a step, and does not sink deep.</summary>
+	[Fact]
+	public void DroppedCarLandsOnItsSprings()
+	{
+		SceneBuilder scene = SceneBuilder.Build(StartTests.NewPrefs());
+		CarControl car = (CarControl)EnterCar(scene).current;
+		Host.Frames(30);
+		car.body.position = car.transform.position += Vector3.up;
+		Input.SetKey(KeyCode.W, true);   // awake
+		float lowest = car.body.position.y;
+		for (int i = 0; i < 120; i++, Host.Frame())
+			lowest = Mathf.Min(lowest, car.body.position.y);
+		Input.SetKey(KeyCode.W, false);
+		Assert.True(lowest > 0.53f, "sank to " + lowest);
+	}
+
+	/// <summary>A surface whose effect has a sound but no particles: the tyres slide on it without errors.</summary>
+	[Fact]
+	public void SurfaceEffectWithoutParticles()
+	{
+		SceneBuilder scene = SceneBuilder.Build(StartTests.NewPrefs());
+		Object.DestroyImmediate(PhysicMaterialData.Get(scene.Find("Ground").GetComponent<Collider>().sharedMaterial).wheel.ParticlesAndSound.GetComponent<ParticleSystem>());
+		CarControl car = (CarControl)EnterCar(scene).current;
+		Input.SetKey(KeyCode.W, true);
+		string errors = StartTests.LoggedExceptions(() => Hold(KeyCode.D, 120));
+		Input.SetKey(KeyCode.W, false);
+		Assert.Equal("", errors);
+		Assert.InRange(car.GetComponentsInChildren<AudioSource>(true).Length, 1, 4);
 	}
 
 	/// <summary>Job 4: the camera follows behind, turns with the mouse, widens with speed and C steps through the car's slots and first person.</summary>
