@@ -269,6 +269,7 @@ public class CarGarageUI : MonoBehaviour {
         SetEditItem(carPaint.SelectChange(editItem, false));
     }
     void UpPaint() {
+        if (!carPaint) return;
         CarPaintItems.Item it = editItem;
         carPaint.baseColor = paintBaseColor.GetColor();
         if (it == null || !it.sprite) {

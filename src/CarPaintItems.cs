@@ -60,8 +60,10 @@ public class CarPaintItems : MonoBehaviour, SaveLoad
                 isUsed = nHelp.GetBool(xml, "isUsed", true);
                 baseColor = nHelp.GetColor(xml, "baseColor");
                 XmlElement elItems = nHelp.Get(xml, "Items");
-                // Loaded items replace the whole list; their materials are rebuilt on the next
-                // draw.
+                // Loaded items replace the whole list, and the old items' materials are destroyed;
+                // the new ones are built on the next draw.
+                foreach (Item old in items)
+                    if (old.usedMat) Destroy(old.usedMat);
                 items.Clear();
                 // Expects an Items element and treats each child node as one Item element.
                 for (XmlNode node = elItems.FirstChild; node != null; node = node.NextSibling)
@@ -478,9 +480,10 @@ public class CarPaintItems : MonoBehaviour, SaveLoad
             nHelp.Bool(xml, "isSymetry", ref isSymetry, false);
             nHelp.Bool(xml, "isFlipX", ref isFlipX, false);
             nHelp.Bool(xml, "isFlipY", ref isFlipY, false);
+            nHelp.Float(xml, "depth", ref depth, 0.5f);
 
             if (isSave)
-                nHelp.SetString(xml, "sprite.name", sprite.name);
+                nHelp.SetString(xml, "sprite.name", sprite ? sprite.name : string.Empty);
             else
                 sprite = hResources.FindByName<Sprite>(nHelp.GetString(xml, "sprite.name", string.Empty));
 

@@ -26,9 +26,11 @@ public class GarageTests
 	}
 
 	/// <summary>Player 1 takes a new "Car" 12 m east of the garage and drives west into it.</summary>
-	static CarGarageUI DriveIntoGarage()
+	static CarGarageUI DriveIntoGarage(bool withPaint = true)
 	{
 		CarControl car = MakeCar("Car", SceneBuilder.garagePos + new Vector3(12, 0, 0));
+		if (!withPaint)
+			Object.DestroyImmediate(car.GetComponent<CarPaintItems>());
 		SceneBuilder.Player(0).SetCurrent(car);
 		Input.SetKey(KeyCode.W, true);
 		for (int i = 0; i < 300 && CarGarageUI.createdCount == 0; i++)
@@ -76,6 +78,26 @@ public class GarageTests
 		Assert.Equal(red, again.GetComponent<CarMaterial>().body.color);
 		Assert.Equal("Star", again.GetComponent<CarPaintItems>().items.Single().sprite.name);
 		SceneBuilder.Player(0).SetCurrent(again);   // the camera takes its slots, not its paint camera
+
+		// The layer's sprite is gone from the game: the layer loads without it and the look is still saved.
+		Run(prefs);
+		Resources.FindObjectsOfTypeAll<Sprite>().Single(s => s.name == "Star").name = "OldStar";
+		DriveIntoGarage().bodyColor.SetColor(Color.blue);
+		Host.Frame();
+		Click(CarGarageUI.lastCreate, "Finish");
+		Run(prefs);
+		Assert.Equal(Color.blue, MakeCar("Car", Vector3.zero).GetComponent<CarMaterial>().body.color);
+	}
+
+	/// <summary>A car without paint layers opens the garage too, and its screen runs without errors.</summary>
+	[Fact]
+	public void GarageOpensForACarWithoutPaint()
+	{
+		Run(StartTests.NewPrefs());
+		CarGarageUI ui = null;
+		Assert.Equal("", StartTests.LoggedExceptions(() => { ui = DriveIntoGarage(false); Host.Frames(10); }));
+		Click(ui, "Finish");
+		Assert.Equal(0, CarGarageUI.createdCount);
 	}
 
 	/// <summary>Job 13: walking to a showroom spot shows its locked car and price; buying unlocks it for good.</summary>
