@@ -30,7 +30,7 @@ static partial class Program
 		}
 	}
 
-	/// <summary>Each widget of the open settings page: label, value and its centre on the screen (to click).</summary>
+	/// <summary>Each widget of the open settings page: label, value and its centre on the screen (to click); then the quality level and blend weights in force.</summary>
 	static void SettingsPage(string[] a)
 	{
 		if (!MenuEsc.me || !MenuEsc.me.pages[MenuEsc.pageSettings].activeSelf)
@@ -43,6 +43,7 @@ static partial class Program
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,-18} {1,-26} {2,-10} at {3}{4}", it.name,
 				label ? label.GetComponent<Text>().text : "", val, Centre(it.GetComponent<RectTransform>()), it.gameObject.activeInHierarchy ? "" : " (hidden)"));
 		}
+		Console.WriteLine("quality level " + QualitySettings.GetQualityLevel() + ", blend weights " + QualitySettings.blendWeights);
 	}
 
 	/// <summary>Player 1's touch controls: each item's layout (share of the view, size), centre and state.</summary>

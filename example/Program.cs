@@ -8,7 +8,8 @@ using UnityEngine;
 /// <summary>
 /// The example host: builds the scene, runs the game a second, then runs typed commands from
 /// standard input until its end. Options: --prefs FILE, --platform NAME, --screen WxH,
-/// --version-server MINBUILD (the game's version server on this machine answers MINBUILD).
+/// --displays N (monitors), --version-server MINBUILD (the game's version server on this machine
+/// answers MINBUILD).
 /// </summary>
 static partial class Program
 {
@@ -39,7 +40,7 @@ static partial class Program
 		{ "race", new Command("start NAME | stop", "start a time race by name (as the race menu would) or stop the one under way", RaceCmd) },
 		{ "damage", new Command("rocket|mine|bron|fix|show", "hit player 1's car (or the parked DamageCar) as a rocket or mine does, show its shield, fix it or show it", Damage) },
 		{ "players", new Command("[N]", "set the split-screen player count (1..4; player 1 keyboard, the others joysticks 1..3, connect them first), as the game's menu would; print each player's view and input", Players) },
-		{ "settings", new Command("", "list the open settings page's widgets: label, value, centre on the screen (click it with the mouse)", SettingsPage) },
+		{ "settings", new Command("", "list the open settings page's widgets: label, value, centre on the screen (click it with the mouse); then the quality level and blend weights in force", SettingsPage) },
 		{ "touchs", new Command("", "print player 1's touch controls: layout, centre on the screen, pressed", TouchsState) },
 		{ "wheel", new Command("ITEM", "pick a weapon wheel item (e.g. Car_Fix, Car_Weapones): hold Select, move the mouse to it, let go", Wheel) },
 		{ "weapons", new Command("", "print every car's health, kills, nitro and weapons, the mines lying, the money and the escape menu", a => WeaponsState()) },
@@ -58,7 +59,7 @@ static partial class Program
 	{
 		string prefs = Path.Combine(Path.GetTempPath(), "example.prefs");
 		RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		int w = 1280, h = 720;
+		int w = 1280, h = 720, displays = 1;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
 			if (args[i] == "--prefs")
@@ -71,16 +72,19 @@ static partial class Program
 				w = int.Parse(wh[0]);
 				h = int.Parse(wh[1]);
 			}
+			else if (args[i] == "--displays")
+				displays = int.Parse(args[i + 1]);
 			else if (args[i] == "--version-server")
 				VersionServerOption(args[i + 1]);
 			else
 			{
-				Console.Error.WriteLine("usage: example [--prefs FILE] [--platform NAME] [--screen WxH] [--version-server MINBUILD]");
+				Console.Error.WriteLine("usage: example [--prefs FILE] [--platform NAME] [--screen WxH] [--displays N] [--version-server MINBUILD]");
 				return 1;
 			}
 		}
 
 		scene = SceneBuilder.Build(prefs, platform, w, h);
+		Display.displays = Enumerable.Range(0, displays).Select(d => new Display()).ToArray();
 		Frames(60);
 		PrintPlayer(0);
 
