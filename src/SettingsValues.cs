@@ -474,6 +474,7 @@ public class SettingsValues : Values
                 // Each resize here runs at quality level 0 to make the switch cheaper, and is
                 // followed by a delayed restore.
                 QualitySettings.SetQualityLevel(0);
+                needSetBackRenderQuality = 3;
                 if (Screen.fullScreen)
                     Screen.SetResolution(Screen.width/2, Screen.height/2, false);
                 else
@@ -967,9 +968,9 @@ public class SettingsValues : Values
 
             internal void ApplyQuality()
             {
-                // The index is cast to BlendWeights, so "Low" and "Normal" must stay in this
-                // order.
-                QualitySettings.blendWeights = (BlendWeights) Types.ToList().IndexOf(strValue);
+                // The index picks the BlendWeights value of the same place (1, 2, 4), so "Low" gives
+                // OneBone and "Normal" TwoBones, and they must stay in this order.
+                QualitySettings.blendWeights = (BlendWeights) (1 << Types.ToList().IndexOf(strValue));
             }
 
             public void UpQulity(Quality.Types qulity)
@@ -980,7 +981,7 @@ public class SettingsValues : Values
                     SetValue(Types.Last());
             }
 
-            private void ToDef()
+            internal override void ToDef()
             {
                 if (Platform.isAndroid() || Platform.isOS())
                     SetValue(Types.First());

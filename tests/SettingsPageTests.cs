@@ -50,7 +50,7 @@ public class SettingsPageTests
 
 	static Values.Value Setting(string name) { return SettingsValues.me.FindValue(new GameObject(name).AddComponent<MenuButton>()); }
 
-	/// <summary>Job 14: clicks on the settings page apply language, difficulty, volume, a key and quality at once; the next start loads them.</summary>
+	/// <summary>Job 14: clicks on the settings page apply language, difficulty, volume, a key, quality, animation and display at once; the next start loads them.</summary>
 	[Fact]
 	public void SettingsPageAppliesSavesAndTheNextStartLoads()
 	{
@@ -58,6 +58,7 @@ public class SettingsPageTests
 		try
 		{
 			SceneBuilder.Build(prefs);
+			Display.displays = new[] { new Display(), new Display() };   // two monitors: the display choice is shown
 			Host.Frame();
 			Tap(KeyCode.Escape);
 			MenuEsc.me.ShowPage(MenuEsc.pageSettings);
@@ -74,6 +75,15 @@ public class SettingsPageTests
 			Host.Frames(3);
 			Assert.Equal(2, QualitySettings.GetQualityLevel());
 			Assert.Equal("Medium", page.Find("SSAO").GetComponent<MenuSettingText>().GetValue());
+			Click(page.Find("Animation"));            // Normal -> Low: one bone, then back: two
+			Assert.Equal(BlendWeights.OneBone, QualitySettings.blendWeights);
+			Click(page.Find("Animation"));
+			Assert.Equal(BlendWeights.TwoBones, QualitySettings.blendWeights);
+			Click(page.Find("FullScrean"));           // windowed, then the second display: the quality comes back
+			Host.Frames(3);
+			Click(page.Find("ActiveDisplay"));
+			Host.Frames(12);
+			Assert.Equal(2, QualitySettings.GetQualityLevel());
 
 			Assert.Equal(1.5f, Settings.curHardLevelMul);
 			float db;
