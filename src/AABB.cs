@@ -92,8 +92,8 @@ public struct AABB { //axis aligned bounding box
             if (is_init) {
                 Vector3 min = mMinimum;
                 Vector3 max = mMaximum;
-                nHelp.makeCeil(max, rhs.mMaximum);
-                nHelp.makeFloor(min, rhs.mMinimum);
+                nHelp.makeCeil(ref max, rhs.mMaximum);
+                nHelp.makeFloor(ref min, rhs.mMinimum);
 
                 SetMinMax(min, max);
             } else {
@@ -104,8 +104,8 @@ public struct AABB { //axis aligned bounding box
     }
 
     private void MergeVector3(Vector3 point) {
-        nHelp.makeCeil(mMaximum, point);
-        nHelp.makeFloor(mMinimum, point);
+        nHelp.makeCeil(ref mMaximum, point);
+        nHelp.makeFloor(ref mMinimum, point);
     }
 
     internal void transformAffine(Vector3 p, Quaternion r) {

@@ -571,14 +571,14 @@ public static class nHelp
 		return a.x * b.x + a.y * b.y;
 	}
 
-	public static void makeFloor( this Vector3 a, Vector3 cmp )
+	public static void makeFloor( this ref Vector3 a, Vector3 cmp )
 	{
 		if ( cmp.x < a.x ) a.x = cmp.x;
 		if ( cmp.y < a.y ) a.y = cmp.y;
 		if ( cmp.z < a.z ) a.z = cmp.z;
 	}
 
-	public static void makeCeil( this Vector3 a, Vector3 cmp )
+	public static void makeCeil( this ref Vector3 a, Vector3 cmp )
 	{
 		if ( cmp.x > a.x ) a.x = cmp.x;
 		if ( cmp.y > a.y ) a.y = cmp.y;
@@ -677,7 +677,7 @@ public static class nHelp
 		return Quaternion.Inverse( q );
 	}
 
-	public static void FromAxes( this Quaternion q, Vector3 xaxis, Vector3 yaxis, Vector3 zaxis )
+	public static void FromAxes( this ref Quaternion q, Vector3 xaxis, Vector3 yaxis, Vector3 zaxis )
 	{
 		nMat3 R = new nMat3();
 		R.FromAxes( xaxis, yaxis, zaxis );
@@ -1116,7 +1116,7 @@ public static class nHelp
 	{
 		return str == "true";
 	}
-	public static float NormThis( this Vector3 v )
+	public static float NormThis( this ref Vector3 v )
 	{
 		float f = Mathf.Sqrt( v.x * v.x + v.y * v.y + v.z * v.z );
 		if ( f > 1e-08 ) {

@@ -19,7 +19,7 @@ public static class nVec2
 
 	internal static float GetAngeInRadiansXZ(Vector3 vec, Vector3 by_vec)
 	{
-		return GetAngeInRadians (new Vector2 (vec.x, vec.z), new Vector2 (by_vec.x, by_vec.z));
+		return GetAngeInRadians (new Vector2 (vec.x, vec.z), new Vector2 (by_vec.x, by_vec.z).normalized);
 	}
 
 	internal static float Dot (Vector2 a, Vector2 b)
