@@ -12,7 +12,7 @@ public class hRigitBodyArr : MonoBehaviour
     public List<Rigidbody> active = new List<Rigidbody>();
     public List<Rigidbody> kineatic = new List<Rigidbody>();
 
-    void OnInspectorGUI()
+    void OnGUI()
     {
         if (GUILayout.Button("Update List"))
         {
