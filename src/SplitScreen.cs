@@ -34,7 +34,7 @@ public class SplitScreen : MonoBehaviour
         mainCamera = Camera.main;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         if (me == this)
             me = null;
@@ -453,10 +453,13 @@ public class SplitScreen : MonoBehaviour
             {
                 RenderTexture newRenderTexture = new RenderTexture(w, h, 24, RenderTextureFormat.ARGB32);
                 newRenderTexture.name = "MainRenderTexture";
+                if (target != null)
+                    GameObject.Destroy(target);
                 target = newRenderTexture;
                 cam.targetTexture = target;
                 // The old texture is released only after the camera switches, so the camera never
-                // references a released texture.
+                // references a released texture; this item's own old target is destroyed at the end
+                // of the frame.
                 if (renderTexture != null)
                     renderTexture.Release();
                 Debug.Log("Resize w " + w + " h " + h);
