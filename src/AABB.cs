@@ -238,7 +238,6 @@ public struct AABB { //axis aligned bounding box
     internal void DrawDebug(Vector3 p, Quaternion q, Color color) {
         Vector3 min = GetMin();
         Vector3 max = GetMax();
-        color = Color.blue;
         float duration = 0f;
         bool depthTest = true;
         Debug.DrawLine(p + q * new Vector3(min.x, min.y, min.z), p + q * new Vector3(min.x, min.y, max.z), color, duration, depthTest);

@@ -374,6 +374,9 @@ public class AI_Trassa : MonoBehaviour
 				triangles = new int[ibSize];
 				CreateFromTrassa();
 
+				// The mesh made by the last update is destroyed; one the filter was given is kept.
+				if (MF.sharedMesh && MF.sharedMesh.name == "Generated")
+					UnityEngine.Object.Destroy(MF.sharedMesh);
 				MF.sharedMesh = new Mesh();
 				MF.sharedMesh.name = "Generated";
 				MF.sharedMesh.vertices = vertices;

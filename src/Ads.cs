@@ -262,9 +262,9 @@ public class Ads : OnReleaseGameCheck, IInterstitialAdListener, IBannerAdListene
     // Called when rewarded video failed to load
     public void onRewardedVideoFailedToLoad()
     {
-        // Sets the timer 4 minutes back, so the 4 minute gate lets the next try through after 1
-        // minute: now - 300000 + 60000.
-        lastShowRewardVideo = nTime.Ms - 5 * 60f * 1000f + 1 * 60f * 1000f;
+        // Sets the timer 3 minutes back, so the 4 minute gate lets the next try through after 1
+        // minute: now - 240000 + 60000.
+        lastShowRewardVideo = nTime.Ms - 4 * 60f * 1000f + 1 * 60f * 1000f;
         print("Rewarded Video failed");
     }
 

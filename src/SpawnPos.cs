@@ -58,7 +58,7 @@ public class SpawnPos : MonoBehaviour
 		} else {
 			int count = instances.Count;
 			// Starting at a random index and wrapping spreads ties; the least used point wins.
-			int current = Random.Range(0, instances.Count - 1);
+			int current = Random.Range(0, instances.Count);
 
 			while (count-- > 0) {
 				var it = instances[current];
