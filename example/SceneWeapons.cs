@@ -40,8 +40,8 @@ public partial class SceneBuilder
 
 	/// <summary>
 	/// The game loads its level once per run; a test builds it many times. The pools that the
-	/// game keeps in static lists and never empties (bullets, rockets, mines) and the wheel's open
-	/// flag start empty here, as in a new run.
+	/// game keeps in static lists and never empties (bullets, rockets, mines) start empty here, as
+	/// in a new run.
 	/// </summary>
 	static void NewRunPools()
 	{
@@ -50,7 +50,6 @@ public partial class SceneBuilder
 			foreach (System.Reflection.FieldInfo f in t.GetFields(flags))
 				if (f.GetValue(null) is IList)
 					((IList)f.GetValue(null)).Clear();
-		WeaponeSelect.isStartSelect = false;
 	}
 
 	/// <summary>A one-shot effect: a particle system and its sound.</summary>

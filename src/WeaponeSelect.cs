@@ -109,8 +109,15 @@ public class WeaponeSelect : OnReleaseGameCheck
 		// вызов OnDisable - нужно добавить для правильной работы колеса
 		void OnDestroy()
 		{
-				// Destroying an open wheel still fires the pending action and refreshes the cursor
-				// state.
+				// The engine has already run OnDisable, and so the chosen action, for an open wheel;
+				// here its pause and open flag end, and the cursor state is refreshed with no choice
+				// left to fire again.
+				if (enabled)
+				{
+						isStartSelect = false;
+						Time.timeScale = 1;
+				}
+				lastSelectImage = null;
 				OnDisable();
 		}
 

@@ -31,8 +31,8 @@ public class WeaponsTests
 				s.Create();
 	}
 
-	/// <summary>Holds Select, moves the mouse towards the item until the wheel shows it, lets go.</summary>
-	static void PickOnWheel(string name)
+	/// <summary>Holds Select, moves the mouse towards the item until the wheel shows it, lets go (unless letGo is false).</summary>
+	static void PickOnWheel(string name, bool letGo = true)
 	{
 		WeaponeSelect wheel = SceneBuilder.Player(0).weaponeSelect;
 		Input.SetKey(KeyCode.Q, true);
@@ -47,6 +47,8 @@ public class WeaponsTests
 		Assert.Equal(name, wheel.txt.text);
 		Input.SetAxis("Mouse X", 0);
 		Input.SetAxis("Mouse Y", 0);
+		if (!letGo)
+			return;
 		Input.SetKey(KeyCode.Q, false);
 		Host.Frames(1);
 		Assert.Equal(1, Time.timeScale);
@@ -104,6 +106,28 @@ public class WeaponsTests
 		PickOnWheel("Car_Catapulta");   // thrown out ahead, flying on forward until it lands
 		Host.Frames(30);
 		Assert.True(SceneBuilder.Player(0).current.transform.position.z > scene.Find("Car").transform.position.z + 4.5f);
+	}
+
+	/// <summary>
+	/// Job 6 across scene loads (a second Build): a pick made before is not paid again, a wheel held
+	/// open is paid once, and the next scene's wheel opens.
+	/// </summary>
+	[Fact]
+	public void WheelPicksArePaidOnceAndItOpensAfterTheSceneIsLoadedAgain()
+	{
+		string prefs = StartTests.NewPrefs();
+		SceneBuilder.Build(prefs);
+		Host.Frames(60);
+		Money.Add(300, "test");
+		PickOnWheel("Human_Skin");
+		SceneBuilder.Build(prefs);
+		Host.Frames(60);
+		Assert.Equal(200, Money.Count);
+		PickOnWheel("Human_Skin", false);
+		SceneBuilder.Build(prefs);
+		Host.Frames(60);
+		Assert.Equal(100, Money.Count);
+		PickOnWheel("Human_Faint");
 	}
 
 	/// <summary>A rocket flies straight without a target and turns onto the car in to_fire.</summary>
