@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -15,7 +14,6 @@ public partial class SceneBuilder
 
 	void WeaponsPart()
 	{
-		NewRunPools();
 		GameObject impact = Effect("Impact", 0.3f);
 		GameObject explosion = Effect("Explosion", 1);
 		GameObject mine = MinePrefab(explosion);
@@ -36,20 +34,6 @@ public partial class SceneBuilder
 		Vector3[] at = { new Vector3(0, 0.3f, 1.2f), new Vector3(0, 0.2f, 0.5f), new Vector3(0, 0, -1.5f), new Vector3(0, 0.2f, -2.1f) };
 		for (int i = 0; i < weapons.Length; i++)
 			Child(car, "Weapone_" + weapons[i].name, at[i]).AddComponent<WeaponeSetup>().SelectPrefab = weapons[i];
-	}
-
-	/// <summary>
-	/// The game loads its level once per run; a test builds it many times. The pools that the
-	/// game keeps in static lists and never empties (bullets, rockets, mines) start empty here, as
-	/// in a new run.
-	/// </summary>
-	static void NewRunPools()
-	{
-		const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-		foreach (System.Type t in new[] { typeof(WeaponeBullet), typeof(WeaponRoket), typeof(WeaponMine) })
-			foreach (System.Reflection.FieldInfo f in t.GetFields(flags))
-				if (f.GetValue(null) is IList)
-					((IList)f.GetValue(null)).Clear();
 	}
 
 	/// <summary>A one-shot effect: a particle system and its sound.</summary>

@@ -32,6 +32,11 @@ public class WeaponMine : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        mines.Remove(this);
+    }
+
     /// <summary>
     /// If nothing lies within 10 units under the body, the mine stays hidden and disabled, though
     /// Create still returns it.

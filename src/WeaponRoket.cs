@@ -3,13 +3,14 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Pooled homing rocket. Instances are never destroyed; finished ones are reused by Create once
-/// their fire particles have died out.
+/// Pooled homing rocket. The game never destroys one (only a scene unload does); finished ones
+/// are reused by Create once their fire particles have died out.
 /// </summary>
 class WeaponRoket : MonoBehaviour
 {
     /// <summary>
-    /// Every rocket registers itself here in Awake, so this list is the pool that Create scans.
+    /// Every rocket registers itself here in Awake and leaves in OnDestroy, so this list is the pool
+    /// that Create scans.
     /// </summary>
     private static List<WeaponRoket> Rokets = new List<WeaponRoket>();
 
@@ -60,6 +61,11 @@ class WeaponRoket : MonoBehaviour
                 ImpactParticle.Stop(true);
             }
         }
+    }
+
+    void OnDestroy()
+    {
+        Rokets.Remove(this);
     }
 
     void Activate(Control _creator, Vector3 set_pos, Quaternion set_rot, float init_speed)

@@ -31,6 +31,11 @@ class WeaponeBullet : MonoBehaviour
         distanceLight = useLight ? useLight.GetComponent<DistanceViewLight>() : null;
     }
 
+    void OnDestroy()
+    {
+        bullets.Remove(this);
+    }
+
     void Init(Control _creator, Vector3 create_point)
     {
         creator = _creator;

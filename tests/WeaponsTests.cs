@@ -150,6 +150,7 @@ public class WeaponsTests
 		Host.Frames(200);
 		Assert.Equal(2, rockets.itemCount);
 		Assert.Equal(85 - 36, target.live);
+		Assert.Single(Object.FindObjectsOfType<WeaponRoket>());   // the spent rocket is reused
 	}
 
 	/// <summary>A mine spares everyone while the car that dropped it is over it, then hurts the next car to touch it.</summary>
@@ -176,6 +177,18 @@ public class WeaponsTests
 		Assert.Equal(85 - 25, target.live);
 		Assert.Equal(85, car.live);
 		Assert.False(mine.enabled);
+	}
+
+	/// <summary>The gun, rocket and mine cases again, each in a scene loaded after the one before (a second Build): the spent bullets, rockets and mines of the scene before are not taken for reuse.</summary>
+	[Fact]
+	public void WeaponsWorkAfterTheSceneIsLoadedAgain()
+	{
+		for (int load = 0; load < 2; load++)
+		{
+			GunKillsTheCarAheadAndHandsTheSelectionOnWhenEmpty();
+			RocketHomesOnToFire();
+			MineWaitsUntilItsLayerHasLeft();
+		}
 	}
 
 	/// <summary>Nitro bought on the wheel doubles the drive while it burns (2.5 s), then ends.</summary>
