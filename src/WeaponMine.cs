@@ -20,6 +20,7 @@ public class WeaponMine : MonoBehaviour
 
     private MeshRenderer[] meshRenderers;
     private Control creator;
+    private bool isCreatorOver;
 
     private string prefabName;
 
@@ -48,6 +49,7 @@ public class WeaponMine : MonoBehaviour
         if (Phy.RaycastNoTriggers(r, ref hit, 10, who_activate.body))
         {
             creator = who_activate;
+            isCreatorOver = true;
             transform.position = hit.point;
             // The mine is aligned to the ground normal, so it lies flat on slopes.
             transform.rotation = nQuat.FromAxes(new Vector3(1, 0, 0), hit.normal, nHelp.Cross(new Vector3(1, 0, 0), hit.normal));
@@ -67,9 +69,9 @@ public class WeaponMine : MonoBehaviour
 
     void OnTriggerEnter(Collider coll)
     {
-        // Nothing triggers while the creator is set; OnTriggerExit clears it once the creator's
-        // body leaves.
-        if (creator) return;
+        // Nothing triggers while the creator is over the mine; OnTriggerExit clears that once the
+        // creator's body leaves, and the creator stays known to be credited with the hit.
+        if (isCreatorOver && creator) return;
         if (coll.attachedRigidbody == null || !enabled) return;
         Control c = coll.gameObject.GetComponent<Control>();
         if (c == null || c == creator) return;
@@ -101,7 +103,7 @@ public class WeaponMine : MonoBehaviour
     {
         if (creator != null && coll.attachedRigidbody == creator.body)
         {
-            creator = null;
+            isCreatorOver = false;
         }
     }
 

@@ -153,7 +153,7 @@ public class WeaponsTests
 		Assert.Single(Object.FindObjectsOfType<WeaponRoket>());   // the spent rocket is reused
 	}
 
-	/// <summary>A mine spares everyone while the car that dropped it is over it, then hurts the next car to touch it.</summary>
+	/// <summary>A mine spares everyone while the car that dropped it is over it, then hurts the next car to touch it; a kill is the dropping car's.</summary>
 	[Fact]
 	public void MineWaitsUntilItsLayerHasLeft()
 	{
@@ -177,6 +177,18 @@ public class WeaponsTests
 		Assert.Equal(85 - 25, target.live);
 		Assert.Equal(85, car.live);
 		Assert.False(mine.enabled);
+
+		target.live = 20;   // the next mine (drops are 0.8 s apart) kills it: the kill is the dropping car's
+		car.Align(car.transform.position, car.transform.rotation);   // the body's cached position follows the moves above
+		Host.Frames(30);
+		car.GetWeapone(Weapone.Type.CarMine).Fire();
+		Host.Frames(10);
+		car.transform.position += new Vector3(0, 0, 10);
+		Host.Frames(10);
+		target.transform.position += new Vector3(0, 0, 10);
+		Host.Frames(10);
+		Assert.True(target.kill);
+		Assert.Equal(1, car.kill_count);
 	}
 
 	/// <summary>The gun, rocket and mine cases again, each in a scene loaded after the one before (a second Build): the spent bullets, rockets and mines of the scene before are not taken for reuse.</summary>
