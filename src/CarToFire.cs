@@ -87,10 +87,10 @@ public class CarToFire : MonoBehaviour
     {
         up_count++;
 
-        if(car.to_fire && car.to_fire.GetCanKill())
+        if(car.to_fire && !car.to_fire.GetCanKill())
         {
-            // Adding 100 makes the next check run right away while the current target can still be
-            // killed.
+            // Adding 100 makes the next check run right away once the current target can no longer
+            // be killed.
             up_count += 100;
         }
 

@@ -156,7 +156,10 @@ public class RaceTests
 		Assert.Equal(3, ControlArray.byType(ControlArray.Type.Car).free_items.Count(i => !i.gameObject.activeSelf));
 	}
 
-	/// <summary>CarToFire aims only ahead: on the grid the racer behind the player aims at it, the one beside it (front row) at nobody.</summary>
+	/// <summary>
+	/// CarToFire aims only ahead: on the grid the racer behind the player aims at it, the one beside
+	/// it (front row) at nobody; a target that can no longer be killed is dropped the next frame.
+	/// </summary>
 	[Fact]
 	public void TargetsAreChosenAheadOnly()
 	{
@@ -165,5 +168,8 @@ public class RaceTests
 		Control player = Race.me.racers[0].current, beside = Race.me.racers[1].current, behind = Race.me.racers[2].current;
 		Assert.Same(player, behind.to_fire);
 		Assert.Null(beside.to_fire);
+		player.MinusLive(player.body_pos, 1000, null, Bonus.BonusType.BonusBullet);
+		Host.Frames(1);
+		Assert.NotSame(player, behind.to_fire);
 	}
 }
