@@ -63,7 +63,7 @@ public class Bonus : MonoBehaviour
         SetAlpha(0f);
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         if (Application.isPlaying)
         {
