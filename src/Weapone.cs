@@ -60,7 +60,7 @@ public class Weapone : MonoBehaviour
                             }
                         }
                     }
-                    if (!hadSomeSelect)
+                    if (!hadSomeSelect && !(this is WeaponeAzot1))
                     {
                         isNowSelect = true;
                     }

@@ -355,9 +355,9 @@ public class WeaponeSelect : OnReleaseGameCheck
 
 				if (ch > Mathf.Epsilon)
 				{
-						// Smooths the motion. Each frame keeps (1 - 0.15 * ch) of the old vector:
-						// at ch = 1 it keeps 85% and adds 1.5% of the new motion.
-						blendedMouseVector = blendedMouseVector * (1 - .15f * ch) + move * .015f;
+						// Smooths the motion. Each frame keeps (1 - 0.15 * ch) of the old vector, never
+						// below none: at ch = 1 it keeps 85% and adds 1.5% of the new motion.
+						blendedMouseVector = blendedMouseVector * Mathf.Max(0, 1 - .15f * ch) + move * .015f;
 				}
 
 				// The smoothed motion is scaled by 1100. Each stick then adds up to 150 per axis,

@@ -176,7 +176,7 @@ public class WeaponeSelectItem : MonoBehaviour
 						{
 								// Looks for a setup whose prefab name contains "CarAzot1" and
 								// creates it to get a nitro container.
-								if (w.SelectPrefab.name.IndexOf("CarAzot1", StringComparison.Ordinal) !=
+								if (w.SelectPrefab && w.SelectPrefab.name.IndexOf("CarAzot1", StringComparison.Ordinal) !=
 										-1)
 								{
 										w.Create();

@@ -17,7 +17,7 @@ public class WeaponeSetup : MonoBehaviour
 
     /// <summary>
     /// Creates the weapon only once; every call then adds one fill step. If no prefab was ever set,
-    /// created is still null here.
+    /// created is still null here and nothing is filled.
     /// </summary>
     public Weapone Create()
     {
@@ -30,7 +30,10 @@ public class WeaponeSetup : MonoBehaviour
             created.transform.ResetLocal();
             created.Init();
         }
-        created.FillStep();
+        if (created)
+        {
+            created.FillStep();
+        }
         return created;
     }
 }
