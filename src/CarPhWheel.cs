@@ -46,7 +46,7 @@ public class CarPhWheel : MonoBehaviour
 
     private Vector3 pos_WS;
     private Vector3 pos_WithRadiusWS;
-    private Quaternion word_rotation;
+    private Quaternion world_rotation;
     private Vector3 mPosWithOffsetWs;
     private Vector3 mSuspensionDir;
 
@@ -171,27 +171,27 @@ public class CarPhWheel : MonoBehaviour
     internal void DrawDebug2()
     {
         Debug.DrawLine(mPosWithOffsetWs, mContactPointWs, new Color(contactInfo.isInContact() ? 0 : 1, contactInfo.isInContact() ? 1 : 0, 0));
-        Debug.DrawLine(mPosWithOffsetWs, mPosWithOffsetWs + word_rotation * new Vector3(IsLeft ? -1 : 1, 0, 0), new Color( 0, 0,1));
+        Debug.DrawLine(mPosWithOffsetWs, mPosWithOffsetWs + world_rotation * new Vector3(IsLeft ? -1 : 1, 0, 0), new Color( 0, 0,1));
     }
 
     public void RayCast()
     {
         Rigidbody rig = car_ph.body;
         pos_WS = rig.position + rig.rotation * create_pos;
-        word_rotation = rig.rotation * create_rot;
+        world_rotation = rig.rotation * create_rot;
 
         if (is_steering && is_yaw_show)
         {
             // Steering adds yaw on the wheel frame, so the ray, friction axes and contact all
             // follow the turned wheel.
-            word_rotation = word_rotation * Quaternion.Euler(0, -(car_ph.val_ang_vsc + car_ph.val_ang), 0);
+            world_rotation = world_rotation * Quaternion.Euler(0, -(car_ph.val_ang_vsc + car_ph.val_ang), 0);
         }
 
 
         // The ray is moved sideways by the wheel width, doubled by susp_mul_for_rig, toward the
         // car side.
         float xOffsetToMe = GetWidthMM() / 2 * (IsLeft ? 1 : -1);
-        m_RayCastXOffsetWS = word_rotation * new Vector3(xOffsetToMe, 0, 0) * susp_mul_for_rig;
+        m_RayCastXOffsetWS = world_rotation * new Vector3(xOffsetToMe, 0, 0) * susp_mul_for_rig;
 
 
         float wheelRadiusMm_with_tire = GetRadiusWithTireMM();
@@ -199,12 +199,12 @@ public class CarPhWheel : MonoBehaviour
 
         // Ray origin sits one tyre radius above the axle, so the ray still starts above ground
         // when the wheel is partly sunk.
-        mPosWithOffsetWs = pos_WS + word_rotation * new Vector3(-xOffsetToMe, offsetAxis_YOffset, 0);
-        mSuspensionDir = word_rotation * new Vector3(0, -1, 0);
+        mPosWithOffsetWs = pos_WS + world_rotation * new Vector3(-xOffsetToMe, offsetAxis_YOffset, 0);
+        mSuspensionDir = world_rotation * new Vector3(0, -1, 0);
 
 
-        m_DirX = word_rotation * new Vector3(1, 0, 0);
-        m_DirY = word_rotation * new Vector3(0, 1, 0);
+        m_DirX = world_rotation * new Vector3(1, 0, 0);
+        m_DirY = world_rotation * new Vector3(0, 1, 0);
 
         GetContactPoint();
 
@@ -238,8 +238,8 @@ public class CarPhWheel : MonoBehaviour
             m_suspensionLength = GetSuspMM();
         }
 
-        pos_WS = pos_WS - word_rotation * new Vector3(0, m_suspensionLength, 0);
-        pos_WithRadiusWS = pos_WS - word_rotation * new Vector3(0, GetRadiusWithTireMM(), 0);
+        pos_WS = pos_WS - world_rotation * new Vector3(0, m_suspensionLength, 0);
+        pos_WithRadiusWS = pos_WS - world_rotation * new Vector3(0, GetRadiusWithTireMM(), 0);
 
         UpdateSuspension();
     }
@@ -259,7 +259,7 @@ public class CarPhWheel : MonoBehaviour
             // contact is lost.
             float maxTipLen = (GetRadiusWithTireMM() + GetSuspMM()) * 2;
 
-            Ray ray = new Ray(mPosWithOffsetWs + m_RayCastXOffsetWS, word_rotation * new Vector3(0, -1, 0));
+            Ray ray = new Ray(mPosWithOffsetWs + m_RayCastXOffsetWS, world_rotation * new Vector3(0, -1, 0));
             RaycastHit hit = new RaycastHit();
 
 
@@ -279,7 +279,7 @@ public class CarPhWheel : MonoBehaviour
                 // suspension line so steep side hits do not push sideways.
                 if (plane.Raycast(planeRay, out enter) && up > 0.3f)
                 {
-                    mContactPointWs = mPosWithOffsetWs - word_rotation * new Vector3(0, enter, 0);
+                    mContactPointWs = mPosWithOffsetWs - world_rotation * new Vector3(0, enter, 0);
                 }
                 else
                 {
@@ -289,7 +289,7 @@ public class CarPhWheel : MonoBehaviour
             else
             {
                 contactInfo.Reset();
-                mContactPointWs = pos_WS - word_rotation * new Vector3(0, maxTipLen, 0);
+                mContactPointWs = pos_WS - world_rotation * new Vector3(0, maxTipLen, 0);
             }
         }
 
@@ -575,7 +575,7 @@ public class CarPhWheel : MonoBehaviour
         // Friction comes from how far the contact moved from the stored anchor, as a spring
         // pulling it back.
         Vector3 realPointOffset = mContactPointWs - mContactPointWs_last;
-        Vector3 localOffset = Quaternion.Inverse(word_rotation) * realPointOffset;
+        Vector3 localOffset = Quaternion.Inverse(world_rotation) * realPointOffset;
 
         Vector3 friction = -localOffset;
 
@@ -596,7 +596,7 @@ public class CarPhWheel : MonoBehaviour
         friction = CalculateFriction(new Vector3(friction.x, 0, ground_forse + engineForce));
 
 
-        localOffset = SavePosVithOffset(localOffset, friction, ref onRotateWheel, word_rotation);
+        localOffset = SavePosVithOffset(localOffset, friction, ref onRotateWheel, world_rotation);
 
         // Spin in turns per step: drive minus rolling offset, divided by the wheel circumference.
         rot_speed = (engineForce - onRotateWheel) / circle;
@@ -612,7 +612,7 @@ public class CarPhWheel : MonoBehaviour
             friction = new Vector3(0, 0, 0);
         }
 
-        tire_friction = word_rotation * friction;
+        tire_friction = world_rotation * friction;
     }
 
 
@@ -703,7 +703,7 @@ public class CarPhWheel : MonoBehaviour
 
     internal Quaternion GetFinalRotForView()
     {
-        return word_rotation * Quaternion.Euler((rotate * (float)Math.PI * 2) * Mathf.Rad2Deg, 0, 0);
+        return world_rotation * Quaternion.Euler((rotate * (float)Math.PI * 2) * Mathf.Rad2Deg, 0, 0);
     }
 
     float GetRadiusMM()
