@@ -120,11 +120,11 @@ public class CarPhWheel : MonoBehaviour
 
     public void UpViewRad()
     {
-        float InRatTar = Radius_cm / 100.0f;
+        float radius = Radius_cm / 100.0f;
         Transform spr = GetComponent<Transform>();
         // Values named _cm and MM are divided by 100, so they are metres; the visual scale is
         // three times width and radius.
-        spr.localScale = nHelp.Mul(new Vector3(3, 3, 3), new Vector3(Width_cm / 100.0f, InRatTar, InRatTar));
+        spr.localScale = nHelp.Mul(new Vector3(3, 3, 3), new Vector3(Width_cm / 100.0f, radius, radius));
     }
 
 
