@@ -344,10 +344,10 @@ public class CarPhWheel : MonoBehaviour
             }
 
             Vector3 lin_Vel = car_ph.body.GetPointVelocity(mContactPointWs);
-            Vector3 upWord = car_ph.body.rotation * new Vector3(0, 1, 0);
+            Vector3 upWorld = car_ph.body.rotation * new Vector3(0, 1, 0);
 
             
-            float upSpeed = -Vector3.Dot(upWord, lin_Vel);
+            float upSpeed = -Vector3.Dot(upWorld, lin_Vel);
 
             float dead_zone = upSpeed * car_ph.body.mass;
 
