@@ -112,8 +112,8 @@ public class CarPhWheel : MonoBehaviour
 
         // The side and front/back are fixed at Init from the local spawn position; x or z of
         // exactly zero counts as right or front.
-        IsLeft = create_pos.x < -0;
-        IsBack = create_pos.z < -0;
+        IsLeft = create_pos.x < 0;
+        IsBack = create_pos.z < 0;
 
         UpViewRad();
     }
