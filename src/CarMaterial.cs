@@ -28,7 +28,7 @@ public class CarMaterial : MonoBehaviour, SaveLoad, RandomView
 			if (mat) {
 				// The copy is made only when a source material is set; without one, Apply and the
 				// renderer swap leave everything untouched.
-				usedMatreial = (Material)Object.Instantiate (mat);
+				usedMatreial = Object.Instantiate (mat);
 			}
 		}
 		

@@ -86,7 +86,7 @@ public class CarPh : MonoBehaviour
             // parented here before Init changes it.
             if (!paramCar.gameObject.activeInHierarchy)
             { // static car
-                paramCar = (ParamCar)Instantiate(paramCar);
+                paramCar = Instantiate(paramCar);
                 paramCar.transform.SetParent(transform);
                 nHelp.ResetLocal(paramCar.transform);
             }
@@ -108,7 +108,7 @@ public class CarPh : MonoBehaviour
 
         // Spreads engine drive evenly over leading wheels. With no leading wheel this is 1/0,
         // which is infinity in float math.
-        leadingWheelsMul = 1f / (float)(leadingCount);
+        leadingWheelsMul = 1f / leadingCount;
     }
 
     void OnDisable()

@@ -497,7 +497,7 @@ public class CarPhWheel : MonoBehaviour
         // cut.
         if (velocity_squared > pow_fric)
         {
-            float scale = friction / (float)Mathf.Sqrt(velocity_squared);
+            float scale = friction / Mathf.Sqrt(velocity_squared);
             byFriction.x = byFriction.x * scale;
             byFriction.z = byFriction.z * scale;
             m_frictionSlip = 1 - scale; // need for relax steering
