@@ -387,8 +387,7 @@ public class CarPhWheel : MonoBehaviour
     {
         if (contactInfo.isInContact() && car_ph.paramCar.antySlide.is_enabled)
         {
-            float dist_cmC = car_ph.paramCar.antySlide.dist_cm;
-            float dist = dist_cmC * 0.01f;
+            float dist = car_ph.paramCar.antySlide.dist_cm * 0.01f;
             // The allowed creep shrinks as the tyre slips; at full slip no creep is hidden.
             dist *= 1 - m_frictionSlip;
 
@@ -713,8 +712,7 @@ public class CarPhWheel : MonoBehaviour
 
     float GetTireSizeMM()
     {
-        float onWheel = 0;
-        return onWheel;
+        return 0;
     }
 
     internal float GetWidthMM()
