@@ -71,7 +71,7 @@ public class CarMaterial : MonoBehaviour, SaveLoad, RandomView
 	
 	private void Start ()
 	{
-		paintItems = base.GetComponent<CarPaintItems> ();
+		paintItems = GetComponent<CarPaintItems> ();
 		body.Init ();
 		wheel.Init ();
 		Apply ();
@@ -105,7 +105,7 @@ public class CarMaterial : MonoBehaviour, SaveLoad, RandomView
 	
 	private void ChangeDefMatToNewOnAll ()
 	{
-		MeshRenderer[] ms = base.GetComponentsInChildren<MeshRenderer> ();
+		MeshRenderer[] ms = GetComponentsInChildren<MeshRenderer> ();
 		
 		foreach (MeshRenderer m in ms) {
 			// sharedMaterials returns a copy of the array, so the edited array has to be assigned
