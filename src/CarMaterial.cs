@@ -81,10 +81,9 @@ public class CarMaterial : MonoBehaviour, SaveLoad, RandomView
 	}
 	internal void Apply ()
 	{
-		Texture useTexture;
 		// A painted render texture from CarPaintItems wins over the plain texture only while it is
 		// marked as in use.
-		useTexture = paintItems && paintItems.isNeedUse () ? paintItems.textureRt : texture;
+		Texture useTexture = paintItems && paintItems.isNeedUse () ? paintItems.textureRt : texture;
 		body.Apply (useTexture, true);
 		wheel.Apply (null, false);
 	}
