@@ -36,7 +36,7 @@ public class CarPaintSprite : MenuButton {
 
         }
         // Y is negated because the offset runs downward from the cell's top edge.
-        rt.anchoredPosition = new Vector2(pad + (sizeBlock.x - rt.sizeDelta.x) * 0.5f, -(pad + (sizeBlock.y - rt.sizeDelta.y) * 0.5f)); ;
+        rt.anchoredPosition = new Vector2(pad + (sizeBlock.x - rt.sizeDelta.x) * 0.5f, -(pad + (sizeBlock.y - rt.sizeDelta.y) * 0.5f));
     }
     protected override bool isContainValue() {
         return false;
