@@ -626,12 +626,12 @@ public class CarWheel:MonoBehaviour
 				// emission stops, and once off the surface it fades by 5% per frame down to zero.
 				opacity += Mathf.Min(wheel.ph_wheel.velocity_squared, 0.2f);
 
-				var dir = (last_pos - wheel.transform.position).magnitude;
-				rateValue = 5 + (int)(dir * 30);
+				var dist = (last_pos - wheel.transform.position).magnitude;
+				rateValue = 5 + (int)(dist * 30);
 
 				if (phMatData.wheel.SledAllTimePaint)
 				{
-					opacity += dir * 2;
+					opacity += dist * 2;
 				}
 				opacity = Mathf.Min(opacity, 2f);
 				opacity *= 0.97f;
