@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// Garage and showroom (jobs 12, 13). Every car of the level gets a look the garage can change
+/// Garage and showroom. Every car of the level gets a look the garage can change
 /// (CarMaterial with two body textures, CarPaintItems). The garage ("Garage", a trigger) opens
 /// its CarGarageUI prefab for a player's car that drives in; the paint sprites ("CarPaintSprites")
 /// fill its sprite grid. The showroom area ("Showroom") shows two cars for sale, "Sport" and

@@ -48,7 +48,7 @@ public class DamageTests
 		return (CarWindow.State)typeof(CarWindow).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(w);
 	}
 
-	/// <summary>Job 8: a car driven hard into the fence is dented and its windscreen breaks (glass flies); fixing restores both.</summary>
+	/// <summary>A car driven hard into the fence is dented and its windscreen breaks (glass flies); fixing restores both.</summary>
 	[Fact]
 	public void HardHitDentsAndBreaksTheWindscreenAndFixRestores()
 	{
@@ -69,7 +69,7 @@ public class DamageTests
 	}
 
 	/// <summary>
-	/// Job 9: health at zero wrecks player 1's car (no drive, the camera freezes on it); after the
+	/// Health at zero wrecks player 1's car (no drive, the camera freezes on it); after the
 	/// wreck time it is back with full health as a ghost, and after 2 s it is a plain car again.
 	/// </summary>
 	[Fact]

@@ -38,7 +38,7 @@ public class DrivingTests
 		return car.transform.InverseTransformDirection(car.body.velocity).z;
 	}
 
-	/// <summary>Job 2: the person runs where the camera looks to the car, jumps, gets in (the door swings), and out beside it.</summary>
+	/// <summary>The person runs where the camera looks to the car, jumps, gets in (the door swings), and out beside it.</summary>
 	[Fact]
 	public void PersonRunsToTheCarJumpsGetsInAndOut()
 	{
@@ -78,7 +78,7 @@ public class DrivingTests
 		Assert.Equal(1, car.ph_car.user_input.v_hadbreak);
 	}
 
-	/// <summary>Job 3: gas speeds the car up (rpm rises), steering turns it, the brake (lights on) stops it, the handbrake holds it.</summary>
+	/// <summary>Gas speeds the car up (rpm rises), steering turns it, the brake (lights on) stops it, the handbrake holds it.</summary>
 	[Fact]
 	public void GasSpeedsUpSteeringTurnsBrakeStops()
 	{
@@ -149,7 +149,7 @@ public class DrivingTests
 		Assert.InRange(car.GetComponentsInChildren<AudioSource>(true).Length, 1, 4);
 	}
 
-	/// <summary>Job 4: the camera follows behind, turns with the mouse, widens with speed and C steps through the car's slots and first person.</summary>
+	/// <summary>The camera follows behind, turns with the mouse, widens with speed and C steps through the car's slots and first person.</summary>
 	[Fact]
 	public void CameraFollowsTurnsWidensAndCyclesSlots()
 	{

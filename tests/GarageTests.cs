@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Garage and showroom (jobs 12, 13), driven through the UI controls' own methods.</summary>
+/// <summary>Garage and showroom, driven through the UI controls' own methods.</summary>
 public class GarageTests
 {
 	static readonly Color red = new Color(1, 0, 0);
@@ -55,7 +55,7 @@ public class GarageTests
 		Click(ui, sprite);
 	}
 
-	/// <summary>Job 12: the garage opens for the car driven in; its colour and paint layer are kept when it is made again.</summary>
+	/// <summary>The garage opens for the car driven in; its colour and paint layer are kept when it is made again.</summary>
 	[Fact]
 	public void GarageLookIsKeptWhenTheCarIsMadeAgain()
 	{
@@ -100,7 +100,7 @@ public class GarageTests
 		Assert.Equal(0, CarGarageUI.createdCount);
 	}
 
-	/// <summary>Job 13: walking to a showroom spot shows its locked car and price; buying unlocks it for good.</summary>
+	/// <summary>Walking to a showroom spot shows its locked car and price; buying unlocks it for good.</summary>
 	[Fact]
 	public void BuyingAShowroomCarUnlocksItForGood()
 	{
