@@ -652,8 +652,7 @@ public class CarControl : Control
 
     internal void Align(Vector3 pos, Quaternion rot, float maxY = 2)
     {
-        RaycastHit hit;
-        hit = new RaycastHit();
+        RaycastHit hit = new RaycastHit();
         // The ray starts one unit above pos along the car's up axis and reaches maxY down. On a
         // hit, the car is tilted to the ground normal.
         Ray r = new Ray(pos + rot * Vector3.up, Vector3.down);
