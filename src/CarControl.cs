@@ -150,8 +150,7 @@ public class CarCollisionParticles
 
     CarCollisionParticleElement GetElement()
     {
-        CarCollisionParticleElement element = null;
-        return element;
+        return null;
     }
 }
 
