@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using unityengine = UnityEngine;
 
 /// <summary>
 /// Placed on a car when it is put back on the track after a crash. Keeps the car on its own layer
