@@ -85,7 +85,7 @@ public class CarDamage : FixIt
 
 	CarControl car;
 
-    internal System.Collections.Generic.List<IPoint> points = new System.Collections.Generic.List<IPoint>();
+    internal List<IPoint> points = new List<IPoint>();
 
     internal CarDamageMeshs damage_meshs = new CarDamageMeshs();
 
