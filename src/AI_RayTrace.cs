@@ -22,7 +22,7 @@ internal class AI_RayTrace : MonoBehaviour
         internal AiRayResult(float set_ange = 0f)
         {
             ange_degree = set_ange;
-            ange_rad = 0.017453292f * set_ange;
+            ange_rad = Mathf.Deg2Rad * set_ange;
             dist = 0f;
         }
     }
