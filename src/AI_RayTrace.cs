@@ -125,8 +125,7 @@ internal class AI_RayTrace : MonoBehaviour
         // A ray that hits nothing reports its full length and end point.
         ret.point = line.b;
         ret.dist = ray_len;
-        Vector2 point;
-        point = new Vector2();
+        Vector2 point = new Vector2();
         // Only the first line_count entries are tested, so line_count must not exceed lines.Count.
         for (int i = 0; i < line_count; ++i)
         {

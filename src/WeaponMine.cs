@@ -44,7 +44,7 @@ public class WeaponMine : MonoBehaviour
     /// </summary>
     void Activate(Control who_activate)
     {
-        RaycastHit hit; hit = new RaycastHit();
+        RaycastHit hit = new RaycastHit();
         Ray r = new Ray(who_activate.body_pos, Vector3.down);
         if (Phy.RaycastNoTriggers(r, ref hit, 10, who_activate.body))
         {
