@@ -130,13 +130,12 @@ public class WeaponMine : MonoBehaviour
                 return mine;
             }
         }
-        GameObject add = Nuligine.me.weapones.mines.FirstOrDefault(m => m.name == by_mine_obj);
-        var m2 = Instantiate(add);
-        var m3 = m2.GetComponent<WeaponMine>();
-        m3.transform.SetParent(Created.me.WeaponeItems);
-        m3.prefabName = by_mine_obj;
-        m3.Activate(activator);
-        return m3;
+        GameObject prefab = Nuligine.me.weapones.mines.FirstOrDefault(m => m.name == by_mine_obj);
+        var newMine = Instantiate(prefab).GetComponent<WeaponMine>();
+        newMine.transform.SetParent(Created.me.WeaponeItems);
+        newMine.prefabName = by_mine_obj;
+        newMine.Activate(activator);
+        return newMine;
     }
 
 
