@@ -10,7 +10,7 @@ public class WeaponeAzot1 : Weapone
     public GameObject view;
     public AudioSource StartSound;
     public AudioSource EndSound;
-    float baseLightRage = 1;
+    float baseLightRange = 1;
 
     Material mat;
     Light[] lights;
@@ -43,7 +43,7 @@ public class WeaponeAzot1 : Weapone
             mat.color = Color.black;
         }
         // The full light range is saved so it can be scaled by alpha later.
-        baseLightRage = view.GetComponent<Light>().range;
+        baseLightRange = view.GetComponent<Light>().range;
         //---- FIND ROOT MOVED MESH
         Transform root = transform.parent;
         nNode.mTr MyTr = nHelp.GetGlobalTr(transform);
@@ -176,7 +176,7 @@ public class WeaponeAzot1 : Weapone
             }
             for (int i = 0; i < lights.Length; i++)
             {
-                lights[i].range = curAlpha * baseLightRage;
+                lights[i].range = curAlpha * baseLightRange;
             }
         }
 
