@@ -16,7 +16,7 @@ public class WeaponeAzot1 : Weapone
     Light[] lights;
     CarControl car;
     bool is_visible = true;
-    ParticleSystem[] systesm;
+    ParticleSystem[] systems;
     float curAlpha = -1;
 
     WeaponeAzot1()
@@ -75,7 +75,7 @@ public class WeaponeAzot1 : Weapone
             }
         }
         lights = GetComponentsInChildren<Light>();
-        systesm = GetComponentsInChildren<ParticleSystem>();
+        systems = GetComponentsInChildren<ParticleSystem>();
         SetAlpha(0);
     }
 
@@ -138,11 +138,11 @@ public class WeaponeAzot1 : Weapone
 
     private void SetParticlesEnableEmmision(bool set)
     {
-        if (systesm.Length > 0 && systesm.First().enableEmission != set)
+        if (systems.Length > 0 && systems.First().enableEmission != set)
         {
-            for (int i = 0; i < systesm.Length; i++)
+            for (int i = 0; i < systems.Length; i++)
             {
-                systesm[i].enableEmission = set;
+                systems[i].enableEmission = set;
             }
         }
     }
