@@ -118,9 +118,8 @@ class WeaponeBullet : MonoBehaviour
         return is_complite;
     }
 
-    void SetVisibleMesh(bool b)
+    void SetVisibleMesh(bool setEnabled)
     {
-        var setEnabled = b;
         if (useRenderer != null)
         {
             useRenderer.enabled = setEnabled;
