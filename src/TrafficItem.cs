@@ -103,7 +103,7 @@ public class TrafficItem : MonoBehaviour {
 			human.ourInput.ai.InitAiCarTraffic();
 		}
 
-		var carControl = ((control is CarControl) ? (CarControl)control : null);
+		var carControl = control as CarControl;
 
 		// Lifted along the spawn rotation's up axis by the car's bottom offset, or 0.5 without
 		// CarControl, to keep it above the ground.
@@ -136,7 +136,7 @@ public class TrafficItem : MonoBehaviour {
 			rdView.ChangeView();
 		EventCarGarage.SaveLoadCar(control, false);
 
-		var pc = (control as PlayerControl);
+		var pc = control as PlayerControl;
 		if(pc)
 		{
 			pc.ResetAll("ForceIde");
