@@ -132,7 +132,7 @@ class TrafficSpawner : OnReleaseGameCheck {
 
 		var p = count/MaxCount;
 
-		spawnTime = 150f + (2500f) * p;
+		spawnTime = 150f + 2500f * p;
 	}
 
 	internal AI_Trassa FirstTrassa()
