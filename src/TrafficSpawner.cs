@@ -280,10 +280,7 @@ class TrafficSpawner : OnReleaseGameCheck {
 		var one = new AABB(p - new Vector3(R,R,R), p +  new Vector3(R,R,R));
 
 
-		var re = InputControl.inputs.First();
-
-
-		var myPos = re.unityCam.transform.position;
+		var myPos = InputControl.inputs.First().unityCam.transform.position;
 
 		var dir = myPos - p;
 
