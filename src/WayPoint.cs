@@ -238,7 +238,7 @@ public class WayPoint : MonoBehaviour {
 			
 			// With only one side known, dir is that direction turned 90 degrees, both branches
 			// pointing it the same way relative to travel.
-			var normal2 = nVec2.Rot((ob1-my).normalized, (float)(Mathf.PI/2));
+			var normal2 = nVec2.Rot((ob1-my).normalized, Mathf.PI/2);
 			dir = new Vector3(normal2.x,0,normal2.y).normalized;
 		}
 		else if(second)
@@ -246,7 +246,7 @@ public class WayPoint : MonoBehaviour {
 			var my = new Vector2(transform.position.x, transform.position.z);
 			var ob1 = new Vector2(right.x, right.z);
 			
-			var normal2 = nVec2.Rot((my-ob1).normalized, (float)(Mathf.PI/2));
+			var normal2 = nVec2.Rot((my-ob1).normalized, Mathf.PI/2);
 			dir = new Vector3(normal2.x,0,normal2.y).normalized;
 		}
 	}
