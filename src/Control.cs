@@ -222,9 +222,9 @@ public class Control : MonoBehaviour, InputControl.IEvent
 	{
 		// The flag is true for units that are not a CarControl, and selects the car button set for
 		// them.
-		bool isCar = !ToCar();
-		var carFire = isCar ? InputControl.But.Car_Fire  : InputControl.But.Fire;
-		var carSel  = isCar ? InputControl.But.Car_Select: InputControl.But.Select;
+		bool notCar = !ToCar();
+		var carFire = notCar ? InputControl.But.Car_Fire  : InputControl.But.Fire;
+		var carSel  = notCar ? InputControl.But.Car_Select: InputControl.But.Select;
 		if(but == carFire)
 		{
 			for(int i = 0; i < weapones.Count; i++)
@@ -240,7 +240,7 @@ public class Control : MonoBehaviour, InputControl.IEvent
 			input.weaponeSelect.SetVisible(isStart, input);
 		}
 		else
-		if(isStart && !isCar && but == InputControl.But.Car_Nitro)
+		if(isStart && !notCar && but == InputControl.But.Car_Nitro)
 		{
 			var weapone = GetWeapone(Weapone.Type.CarAzot);
 			if(weapone) weapone.Fire();
