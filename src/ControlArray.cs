@@ -126,7 +126,7 @@ public class ControlArray : MonoBehaviour
 	int GetBestIndexToCreate(Spawn filter = null, string byName = null)
 	{
 		int bestIndex = -1;
-		int maxCreated = 0;
+		int minCreated = 0;
 		isNeedCreateNew = false;
 		int iRandom = mRandom.Range(0, controls.Length);
 		for(int i = 0; i < controls.Length; i++)
@@ -141,9 +141,9 @@ public class ControlArray : MonoBehaviour
 			{
 				// Keeps the matching prefab with the lowest spawn count; ties go to the first hit
 				// after the random start.
-				if(bestIndex == -1 || maxCreated > CreatedCountByType[iRandom])
+				if(bestIndex == -1 || minCreated > CreatedCountByType[iRandom])
 				{
-					maxCreated = CreatedCountByType[iRandom];
+					minCreated = CreatedCountByType[iRandom];
 					bestIndex = iRandom;
 				}
 			}
