@@ -190,8 +190,8 @@ public class CarToFire : MonoBehaviour
         // switch mid-burst.
         if (is_to_fire_to_us)
         {
-            bool silence = car.weapones.Any(w => nTime.Game - w.last_time_shot < 1000);
-            if (silence)
+            bool fired_recently = car.weapones.Any(w => nTime.Game - w.last_time_shot < 1000);
+            if (fired_recently)
             {
                 return;
             }
