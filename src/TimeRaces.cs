@@ -26,10 +26,10 @@ public class TimeRaces : MonoBehaviour
 		{
 			for(int iChild = 0; iChild < i.transform.childCount; iChild++)
 			{
-				var childC1 = i.transform.GetChild(iChild).GetComponent<RaceTime>();
-				if(childC1 && childC1.name == byName)
+				var childRace = i.transform.GetChild(iChild).GetComponent<RaceTime>();
+				if(childRace && childRace.name == byName)
 				{
-					return childC1;
+					return childRace;
 				}
 			}
 		}
