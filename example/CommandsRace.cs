@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Race commands (jobs 10, 7): start a time race by name, as the race menu would, or stop it; the
+/// Race commands: start a time race by name, as the race menu would, or stop it; the
 /// state print lists the racers and the pickups while a race is on.
 /// </summary>
 static partial class Program

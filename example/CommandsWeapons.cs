@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Weapons and the weapon wheel (jobs 5, 6): "wheel ITEM" picks a wheel item as a player does
+/// Weapons and the weapon wheel: "wheel ITEM" picks a wheel item as a player does
 /// (holds the Select key, moves the mouse towards the item until the wheel shows it, lets go);
 /// "weapons" prints every car's health, kills, nitro and weapons, the mines lying and the escape
 /// menu. Firing is the fire key (Left Ctrl), nitro its key (Left Shift).

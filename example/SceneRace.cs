@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Races and pickups (jobs 10, 7): a closed race track of waypoints east of the spawn (start line
+/// Races and pickups: a closed race track of waypoints east of the spawn (start line
 /// at (200, 0, -50), driven towards +x), four start poses behind the line, the fire zone just past
 /// it, bonuses and a bonus box on the track (RaceSettings comes with SceneDamage), and the
 /// TimeRaces container with the time race "Race1" (two laps), kept inactive until started by name.

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Traffic (job 11), west of the spawn: a one-way traffic loop of four waypoints (anticlockwise
+/// Traffic, west of the spawn: a one-way traffic loop of four waypoints (anticlockwise
 /// seen from above: north along x = -120, west, south along x = -220, east), a pedestrian route
 /// along the loop's east side (x = -112, walked either way), the car spawner (at most 4 cars,
 /// from 40 m) and the person spawner (at most 8 people, drivers included, from 20 m), and a

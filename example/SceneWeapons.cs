@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Weapons (jobs 5, 6): Nuligine's pooled bullet, rocket and mine prefabs with their effects, the
+/// Weapons: Nuligine's pooled bullet, rocket and mine prefabs with their effects, the
 /// car prefab's four WeaponeSetup children (gun, rockets, mines, nitro; made when the wheel's
 /// Car_Weapones / Car_Nitro item fills them) and "TargetCar", a car to shoot at, standing 20 m
 /// ahead of "Car" (SceneDriving) facing the same way.

@@ -23,7 +23,7 @@ public class RaceTests
 	}
 
 	/// <summary>
-	/// Job 10: the player on foot gets a car on the first start pose and the HUD, three AI racers
+	/// The player on foot gets a car on the first start pose and the HUD, three AI racers
 	/// take the others, drive the lap through the blocks, open the fire zone and finish it.
 	/// </summary>
 	[Fact]
@@ -55,7 +55,7 @@ public class RaceTests
 	}
 
 	/// <summary>
-	/// Job 7: the key bonus wakes once the fire zone opens, heals the car that drives into it, goes
+	/// The key bonus wakes once the fire zone opens, heals the car that drives into it, goes
 	/// and comes back 3 s later (then the 0.8 s fade-in); the next race starts with it shut and a
 	/// taken bonus box back.
 	/// </summary>

@@ -27,7 +27,7 @@ public class StartTests
 		return string.Join("\n", Array.FindAll(log.ToString().Split('\n'), l => l.StartsWith("Exception:")));
 	}
 
-	/// <summary>Job 1: player 1 gets a person at Only_Player1, on the ground, and its camera looks at it.</summary>
+	/// <summary>Player 1 gets a person at Only_Player1, on the ground, and its camera looks at it.</summary>
 	[Fact]
 	public void StartSpawnsPlayer1AtItsPointWithTheCameraOnIt()
 	{

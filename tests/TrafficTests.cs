@@ -28,7 +28,7 @@ public class TrafficTests
 	}
 
 	/// <summary>
-	/// Job 11: by the road, cars with drivers (each with its own random look) and walking people
+	/// By the road, cars with drivers (each with its own random look) and walking people
 	/// appear on their routes and go along them; once the player is far away they all go back to
 	/// the pools.
 	/// </summary>

@@ -54,7 +54,7 @@ public class WeaponsTests
 		Assert.Equal(1, Time.timeScale);
 	}
 
-	/// <summary>Job 5: held fire empties the gun into the car ahead: 3 health a hit, a kill at zero, and the empty gun hands on.</summary>
+	/// <summary>Held fire empties the gun into the car ahead: 3 health a hit, a kill at zero, and the empty gun hands on.</summary>
 	[Fact]
 	public void GunKillsTheCarAheadAndHandsTheSelectionOnWhenEmpty()
 	{
@@ -83,7 +83,7 @@ public class WeaponsTests
 		Assert.True(car.GetWeapone(Weapone.Type.CarRocket).isNowSelect);
 	}
 
-	/// <summary>Job 6: the wheel pauses the game; Car_Fix is paid from Money; with too little the escape menu's money page opens.</summary>
+	/// <summary>The wheel pauses the game; Car_Fix is paid from Money; with too little the escape menu's money page opens.</summary>
 	[Fact]
 	public void WheelFixIsPaidOrOpensTheMoneyPage()
 	{
@@ -109,7 +109,7 @@ public class WeaponsTests
 	}
 
 	/// <summary>
-	/// Job 6 across scene loads (a second Build): a pick made before is not paid again, a wheel held
+	/// The weapon wheel across scene loads (a second Build): a pick made before is not paid again, a wheel held
 	/// open is paid once, and the next scene's wheel opens.
 	/// </summary>
 	[Fact]
