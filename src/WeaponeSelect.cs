@@ -129,8 +129,7 @@ public class WeaponeSelect : OnReleaseGameCheck
 				// With an offset of length 1 or less the angle is forced to 0, so the cursor sits
 				// straight up at that short length and does not jitter.
 				float angle = len > 1 ? nVec2.Angle(offset.normalized, Vector2.up) : 0;
-				Vector2 forCur = nVec2.Rot(Vector2.up, angle * Mathf.Deg2Rad) * len;
-				tempCursor.anchoredPosition = forCur;
+				tempCursor.anchoredPosition = nVec2.Rot(Vector2.up, angle * Mathf.Deg2Rad) * len;
 
 				UpSelectImg();
 				WeaponeSelectItem item = selectItem;
