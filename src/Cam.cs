@@ -137,14 +137,14 @@ public class Cam : MonoBehaviour
             if (!FlyCamera.me)
             {
                 var cameraTransform = input.unityCam.transform;
-                var transform = cameraTransform.parent;
-                transform.position = set_tr.pos;
+                var rigTransform = cameraTransform.parent;
+                rigTransform.position = set_tr.pos;
                 hCamera.SetFovY_CheckVR(input.unityCam, use_fovy, false);
-                transform.rotation = set_tr.rot;
+                rigTransform.rotation = set_tr.rot;
                 if (nuBase.isVrMode)
                 {
                     // In VR only yaw is applied; the headset supplies pitch and roll.
-                    transform.eulerAngles = new Vector3(0, set_tr.rot.eulerAngles.y, 0);
+                    rigTransform.eulerAngles = new Vector3(0, set_tr.rot.eulerAngles.y, 0);
                 }
             }
         }
