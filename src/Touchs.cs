@@ -100,17 +100,17 @@ public class Touchs : MonoBehaviour
 
         // Buttons are hidden while a menu, the garage, weapon selection or an inactive input is
         // up, and they are only toggled when that state changes.
-        bool a0 = MenuEsc.me != null || CarGarageUI.lastCreate || !input.isActiveAndEnabled || WeaponeSelect.isStartSelect;
-        if (isButDisabled != a0)
+        bool isNeedDisable = MenuEsc.me != null || CarGarageUI.lastCreate || !input.isActiveAndEnabled || WeaponeSelect.isStartSelect;
+        if (isButDisabled != isNeedDisable)
         {
-            isButDisabled = a0;
+            isButDisabled = isNeedDisable;
             for (int i = 0; i < buts.Length; i++)
             {
                 buts[i].gameObject.SetActive(!isButDisabled);
             }
         }
 
-        if (a0)
+        if (isNeedDisable)
             return;
 
         foreach (TouchBut item in buts)
