@@ -71,12 +71,12 @@ public class Touchs : MonoBehaviour
     {
         // In two-player split screen each half counts as half the diagonal, e.g. a 10-inch screen
         // becomes 5 and selects inc5.
-        float add0 = SplitScreen.me.count == 2 ? 0.5f : 1;
-        if (nuBase.GetInch() * add0 > 11)
+        float inchMul = SplitScreen.me.count == 2 ? 0.5f : 1;
+        if (nuBase.GetInch() * inchMul > 11)
             return Inches.inc12;
-        else if (nuBase.GetInch() * add0 > 8.5f)
+        else if (nuBase.GetInch() * inchMul > 8.5f)
             return Inches.inc10;
-        else if (nuBase.GetInch() * add0 > 6.1f)
+        else if (nuBase.GetInch() * inchMul > 6.1f)
             return Inches.inc7;
         return Inches.inc5;
     }
@@ -195,8 +195,8 @@ public class Touchs : MonoBehaviour
 
     public float GetPressedValue(InputControl.But but)
     {
-        TouchBut touch0 = butByIndex[(int)but];
-        return touch0 != null && touch0.isPressed ? 1 : 0;
+        TouchBut touchBut = butByIndex[(int)but];
+        return touchBut != null && touchBut.isPressed ? 1 : 0;
     }
 
     public bool isPressed(InputControl.But but)
