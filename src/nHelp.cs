@@ -696,13 +696,13 @@ public static class nHelp
 
 	public static float GetPitch( this Quaternion q )
 	{
-		float sqw = 2 * q.x;
-		float sqx = 2 * q.z;
-		float bcw = sqw * q.w;
-		float bcz = sqw * q.x;
-		float ady = sqx * q.y;
-		float adx = sqx * q.z;
-		return Mathf.Atan2(ady + bcw, 1.0f - (bcz + adx));
+		float x2 = 2 * q.x;
+		float z2 = 2 * q.z;
+		float xw = x2 * q.w;
+		float xx = x2 * q.x;
+		float yz = z2 * q.y;
+		float zz = z2 * q.z;
+		return Mathf.Atan2(yz + xw, 1.0f - (xx + zz));
 	}
 
 	/// <summary>
