@@ -1120,10 +1120,10 @@ public static class nHelp
 	{
 		float f = Mathf.Sqrt( v.x * v.x + v.y * v.y + v.z * v.z );
 		if ( f > 1e-08 ) {
-			float num1 = 1f / f;
-			v.x *= num1;
-			v.y *= num1;
-			v.z *= num1;
+			float invLength = 1f / f;
+			v.x *= invLength;
+			v.y *= invLength;
+			v.z *= invLength;
 		}
 		return f;
 	}
