@@ -142,9 +142,9 @@ public static class nHelp
 	public static float GetSizeAcpect( this Sprite sprite )
 	{
 		Texture2D texture = sprite.texture;
-		Vector2 size3 = sprite.textureRect.size;
-		float xx = texture.width > 0   ? size3.x / texture.width   : 0;
-		float yy = texture.height > 0  ? size3.y / texture.height  : 0;
+		Vector2 rectSize = sprite.textureRect.size;
+		float xx = texture.width > 0   ? rectSize.x / texture.width   : 0;
+		float yy = texture.height > 0  ? rectSize.y / texture.height  : 0;
 		return xx / yy;
 	}
 
