@@ -189,9 +189,9 @@ public struct AABB { //axis aligned bounding box
 
     void scale(Vector3 s) {
         if (is_init) {
-            Vector3 major = nHelp.Mul(mMinimum, s);
-            Vector3 minor = nHelp.Mul(mMaximum, s);
-            SetMinMax(major, minor);
+            Vector3 min = nHelp.Mul(mMinimum, s);
+            Vector3 max = nHelp.Mul(mMaximum, s);
+            SetMinMax(min, max);
         }
     }
 
