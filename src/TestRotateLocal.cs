@@ -24,8 +24,8 @@ public class TestRotateLocal : MonoBehaviour {
         Vector2 fromBlToMouse = bl - lookForThis;
 
         {{
-            Vector2 pClampOnCB = nVec2.ClosestPointOnSegment(lookForThis, bl, tl);
-            float dist = (pClampOnCB - lookForThis).magnitude;
+            Vector2 pClampOnLeft = nVec2.ClosestPointOnSegment(lookForThis, bl, tl);
+            float dist = (pClampOnLeft - lookForThis).magnitude;
             // Distance to the left edge divided by the top edge's length; the sign comes from the
             // cross product, so points outside the left edge go negative.
             float percW = dist / lenH;
@@ -33,8 +33,8 @@ public class TestRotateLocal : MonoBehaviour {
             if ( nVec2.Cross(fromBlToMouse, bl - tl) < 0 )
                 percW = -percW;
 
-            Vector2 pClampOnCР = nVec2.ClosestPointOnSegment(lookForThis, bl, br);
-            dist = (pClampOnCР - lookForThis).magnitude;
+            Vector2 pClampOnBottom = nVec2.ClosestPointOnSegment(lookForThis, bl, br);
+            dist = (pClampOnBottom - lookForThis).magnitude;
             // Distance to the bottom edge divided by the left edge's length, with the sign taken
             // from the side of the bottom edge.
             float percR = dist / lenW;
