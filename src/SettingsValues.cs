@@ -887,7 +887,7 @@ public class SettingsValues : Values
             {
                 // Fast turns filtering off, Fantastic forces it on, and the levels between use
                 // each texture's setting.
-                if ((int) qulity == 0)
+                if (qulity == Quality.Types.Fast)
                     SetValue(Types.First());
                 else if (qulity == Quality.Types.Fantastic)
                     SetValue(Types.Last());
@@ -975,7 +975,7 @@ public class SettingsValues : Values
 
             public void UpQulity(Quality.Types qulity)
             {
-                if ((int) qulity == 0)
+                if (qulity == Quality.Types.Fast)
                     SetValue(Types.First());
                 else
                     SetValue(Types.Last());
@@ -1132,7 +1132,7 @@ public class SettingsValues : Values
             {
                 // Fast turns correction off, Good uses Medium, and Beautiful and Fantastic use
                 // High.
-                if ((int) qulity == 0) SetValue(Types.Off.ToString());
+                if (qulity == Quality.Types.Fast) SetValue(Types.Off.ToString());
                 else if (qulity == Quality.Types.Good) SetValue(Types.Medium.ToString());
                 else SetValue(Types.High.ToString());
             }
