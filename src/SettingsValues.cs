@@ -723,7 +723,7 @@ public class SettingsValues : Values
             internal override void SetValue(string setVal)
             {
                 // An unknown name falls back to Good, index 1.
-                var val = (Types) (TypeStr.IndexOf(setVal) == -1 ? 1 : TypeStr.IndexOf(setVal));
+                var val = (Types) (TypeStr.IndexOf(setVal) == -1 ? (int) Types.Good : TypeStr.IndexOf(setVal));
 
                 if (type != val || firstTime)
                 {
