@@ -562,7 +562,7 @@ public class SettingsValues : Values
                 if (need < defW)
                 {
                     var alp = (float) need/defW*100;
-                    SetValue(((int) (alp)).ToString());
+                    SetValue(((int) alp).ToString());
                 }
                 else
                     SetValue("100");
@@ -1019,7 +1019,7 @@ public class SettingsValues : Values
             public void UpQulity(Quality.Types qulity)
             {
                 // Reflections are on for Beautiful and Fantastic only.
-                SetValue(((int) qulity > 1 ? "true" : "false"));
+                SetValue((int) qulity > 1 ? "true" : "false");
             }
         }
 

@@ -137,7 +137,7 @@ public class nNode
 	internal void SetRotW(Quaternion set_world_rot)
 	{
 		if (parent != null) {
-			SetRot ((Quaternion.Inverse (parent.GetGlobalTransform ().rot) * set_world_rot));
+			SetRot (Quaternion.Inverse (parent.GetGlobalTransform ().rot) * set_world_rot);
 		} else {
 			SetRot (set_world_rot);
 		}
