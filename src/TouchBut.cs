@@ -11,10 +11,10 @@ public class TouchBut : TouchItem
     internal override void UpEdit(TouchsEdit edit, bool isPlayer, bool isCar)
     {
         if (isCar)
-            base.gameObject.SetActive(((int)but < (int)InputControl.But.Car_Fire));
+            gameObject.SetActive((int)but < (int)InputControl.But.Car_Fire);
         else
             if (isPlayer)
-                base.gameObject.SetActive(((int)but > (int)InputControl.But.Car_Weapone || (int)but < (int)InputControl.But.Human_Weapone));
+                gameObject.SetActive((int)but > (int)InputControl.But.Car_Weapone || (int)but < (int)InputControl.But.Human_Weapone);
     }
 
     internal void UpPressed(int camRotFingerID)
