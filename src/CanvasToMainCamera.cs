@@ -46,7 +46,7 @@ public class CanvasToMainCamera : MonoBehaviour
     {
         // The display check runs once every 61 frames; SkipCount counts down from 60 and the check
         // fires when it drops below zero.
-        if ( (SkipCount -= 1) < 0 )
+        if ( --SkipCount < 0 )
         {
             SkipCount = 60;
             if (isUsed && SettingsValues.me != null)

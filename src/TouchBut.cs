@@ -128,7 +128,7 @@ public class TouchBut : TouchItem
     /// </summary>
     bool UpEnterToVehicle(PlayerControl player)
     {
-        if ((lastDoorUp -= 1) < 0)
+        if (--lastDoorUp < 0)
         {
             lastDoorUp = 30;
             doorReady = player.CanEnterToCar();
