@@ -12,8 +12,7 @@ public class nTime
 
 			// DateTime ticks are 100 ns, so 10000 ticks make 1 ms. This is wall-clock time since
 			// the class was first loaded, not game time.
-			float DiffMs = (float)((System.DateTime.Now.Ticks - nTime.initMs) / 10000.0);
-			return   DiffMs;
+			return (float)((System.DateTime.Now.Ticks - nTime.initMs) / 10000.0);
 		}
 		set{}
 	}
