@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Version check and ads (job 17): the --version-server option, real-time waiting (the check
+/// Version check and ads: the --version-server option, real-time waiting (the check
 /// and the ads count wall-clock time), focus, and the version state.
 /// </summary>
 static partial class Program

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>World, looks and tools (jobs 18, 19, 20): weather, release checks, car looks, the tools.</summary>
+/// <summary>World, looks and tools: weather, release checks, car looks, the tools.</summary>
 static partial class Program
 {
 	/// <summary>weather [NAME|random]: make a preset current, or step as the game does now and then; then print the world.</summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The version check and the ads (job 17): BuildVersion with the build number data, its badge
+/// The version check and the ads: BuildVersion with the build number data, its badge
 /// BuildVersionUI, and Ads.
 /// </summary>
 public partial class SceneBuilder

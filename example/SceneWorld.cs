@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 
 /// <summary>
-/// World, looks and tools (jobs 18, 19, 20). Weather presets "Day" (current at start), "Fog" and
+/// World, looks and tools. Weather presets "Day" (current at start), "Fog" and
 /// "Night", each with its own light and camera look; two street lamps by player 1's spawn whose
 /// night lights (DayNight) shine at night; a reflection probe; far scenery ("FarHouses", 300 m
 /// north of the spawn) shown within the view distance; the car palette (CarColorGenerator). Every
