@@ -50,7 +50,7 @@ public class SettingsPageTests
 
 	static Values.Value Setting(string name) { return SettingsValues.me.FindValue(new GameObject(name).AddComponent<MenuButton>()); }
 
-	/// <summary>Job 14: clicks on the settings page apply language, difficulty, volume, a key, quality, animation and display at once; the next start loads them.</summary>
+	/// <summary>Clicks on the settings page apply language, difficulty, volume, a key, quality, animation and display at once; the next start loads them.</summary>
 	[Fact]
 	public void SettingsPageAppliesSavesAndTheNextStartLoads()
 	{
@@ -107,7 +107,7 @@ public class SettingsPageTests
 		}
 	}
 
-	/// <summary>Job 15: the gas button drives the car; a layout moved in the editor is saved, loaded by the next start, and ToDef restores it.</summary>
+	/// <summary>The gas button drives the car; a layout moved in the editor is saved, loaded by the next start, and ToDef restores it.</summary>
 	[Fact]
 	public void TouchGasDrivesTheCarAndAnEditedLayoutIsKept()
 	{
@@ -160,7 +160,7 @@ public class SettingsPageTests
 		Assert.False(PlayerPrefs.HasKey("Touchs"));
 	}
 
-	/// <summary>Job 16: two players get two views (top and bottom half), two cameras and two people; player 2's joystick walks only player 2.</summary>
+	/// <summary>Two players get two views (top and bottom half), two cameras and two people; player 2's joystick walks only player 2.</summary>
 	[Fact]
 	public void TwoPlayersGetTwoViewsAndTwoPeople()
 	{

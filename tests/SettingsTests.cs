@@ -4,7 +4,7 @@ using Xunit;
 
 public class SettingsTests
 {
-	/// <summary>Job 14: settings changed and saved come back when the next start builds them again.</summary>
+	/// <summary>Settings changed and saved come back when the next start builds them again.</summary>
 	[Fact]
 	public void SavedSettingsComeBackAtTheNextStart()
 	{

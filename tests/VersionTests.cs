@@ -5,7 +5,7 @@ using AppodealAds.Unity.Api;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 17: version check, update prompt and ads. The check and the ads count wall-clock time.</summary>
+/// <summary>Version check, update prompt and ads. The check and the ads count wall-clock time.</summary>
 public class VersionTests : IDisposable
 {
 	VersionServer server;
@@ -39,7 +39,7 @@ public class VersionTests : IDisposable
 
 	static AskBoxUI Prompt() { AskBoxUI[] a = UnityEngine.Object.FindObjectsOfType<AskBoxUI>(); return a.Length > 0 ? a[0] : null; }
 
-	/// <summary>Job 17: the server's minimum is newer: ads start (their video pays), the prompt asks, No shows a paying video.</summary>
+	/// <summary>The server's minimum is newer: ads start (their video pays), the prompt asks, No shows a paying video.</summary>
 	[Fact]
 	public void OldBuildIsPromptedAndNoPaysARewardedVideo()
 	{

@@ -3,10 +3,10 @@ using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-/// <summary>Jobs 18, 19, 20: weather, car looks, release checks.</summary>
+/// <summary>Weather, car looks, release checks.</summary>
 public class WorldTests
 {
-	/// <summary>Job 18: the night preset sets fog and ambient, lights only its own light, and the street lamps shine.</summary>
+	/// <summary>The night preset sets fog and ambient, lights only its own light, and the street lamps shine.</summary>
 	[Fact]
 	public void WeatherPresetSetsFogLightsAndNightLights()
 	{
@@ -29,7 +29,7 @@ public class WorldTests
 		Assert.All(DayNight.instances, d => Assert.False(d.GetComponent<Light>().enabled));
 	}
 
-	/// <summary>Job 19: traffic cars and people come with a colour from the palette, cars with their own paint and tyre materials.</summary>
+	/// <summary>Traffic cars and people come with a colour from the palette, cars with their own paint and tyre materials.</summary>
 	[Fact]
 	public void SpawnedCarGetsAPaletteColourAndItsOwnMaterials()
 	{
@@ -71,7 +71,7 @@ public class WorldTests
 		return Mathf.Min(dh, 1 - dh) <= 0.301f && Mathf.Abs(s - s2) <= 0.301f && Mathf.Abs(v - v2) <= 0.301f;
 	}
 
-	/// <summary>Job 20: the release checks pass on the level as built and fail once two weathers are current.</summary>
+	/// <summary>The release checks pass on the level as built and fail once two weathers are current.</summary>
 	[Fact]
 	public void ReleaseChecksFailOnTwoCurrentWeathersAndPassOnAGoodLevel()
 	{
